@@ -1424,7 +1424,7 @@ internal sealed class SiteMigrator
 					ftpSite.Tag = ResourceStrings.ResolveString(-1686454022);
 					long appCount = 0L;
 					long vdirCount = 0L;
-					StateResultObject updateResult = IIsMan.UpdateSite(ftpSite, form.connectInfo, ref appCount, ref vdirCount, 0L, 0L, pageSize);
+					StateResultObject updateResult = IIsMan.UpdateSite(ftpSite, form.connectInfo, out appCount, out vdirCount, 0L, 0L, pageSize);
 					status = ((updateResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026));
 					LogResult(ResourceStrings.ResolveString(-1686454042), ResourceStrings.ResolveString(-1686454065), status, updateResult.Message);
 					LogChildResults(updateResult, ResourceStrings.ResolveString(-1686454042), ResourceStrings.ResolveString(-1686453467));
@@ -1439,7 +1439,7 @@ internal sealed class SiteMigrator
 					}
 					long appCount = 0L;
 					long vdirCount = 0L;
-					StateResultObject updateResult = IIsMan.UpdateSite(ftpSite, form.connectInfo, ref appCount, ref vdirCount, 0L, 0L, pageSize);
+					StateResultObject updateResult = IIsMan.UpdateSite(ftpSite, form.connectInfo, out appCount, out vdirCount, 0L, 0L, pageSize);
 					string updateStatus = ((updateResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026));
 					LogResult(ResourceStrings.ResolveString(-1686454042), ResourceStrings.ResolveString(-1686454408), updateStatus, updateResult.Message);
 					ready = updateResult.State == StateResultConst.Success;
@@ -1715,7 +1715,7 @@ internal sealed class SiteMigrator
 						LogResult(ResourceStrings.ResolveString(-1686469646), ResourceStrings.ResolveString(-1686451100), ResourceStrings.ResolveString(-1686452975), ResourceStrings.ResolveString(-1686450727) + site.SiteName);
 						long appCount = 0L;
 						long vdirCount = 0L;
-						StateResultObject updateResult = IIsMan.UpdateSite(site, form.connectInfo, ref appCount, ref vdirCount, appLimit, vdirLimit, pageSize);
+						StateResultObject updateResult = IIsMan.UpdateSite(site, form.connectInfo, out appCount, out vdirCount, appLimit, vdirLimit, pageSize);
 						string updateStatus = ((updateResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
 						if (updateResult.State != StateResultConst.SkipThis)
 						{
@@ -1737,7 +1737,7 @@ internal sealed class SiteMigrator
 						LogChildResults(createResult, ResourceStrings.ResolveString(-1686469646), ResourceStrings.ResolveString(-1686451078));
 						long appCount = 0L;
 						long vdirCount = 0L;
-						StateResultObject updateResult = IIsMan.UpdateSite(site, form.connectInfo, ref appCount, ref vdirCount, appLimit, vdirLimit, pageSize);
+						StateResultObject updateResult = IIsMan.UpdateSite(site, form.connectInfo, out appCount, out vdirCount, appLimit, vdirLimit, pageSize);
 						createStatus = ((updateResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026));
 						if (updateResult.State != StateResultConst.SkipThis)
 						{

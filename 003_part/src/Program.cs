@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ZALib;
 using System.DirectoryServices.AccountManagement;
+using System.Windows.Forms;
 
 internal sealed class SharedState
 {
@@ -20,4 +21,17 @@ internal sealed class SharedState
     /// Starts null; it must be assigned before use.
     /// </summary>
     static List<string> AFOut;
+
+    /// <summary>
+    /// Reads the launch options, opens the file logger and runs the main window.
+    /// </summary>
+    [System.STAThread]
+    static void Main(string[] args)
+    {
+        commandOptions = new LaunchOptions(args);
+        FLog = new ZALib.FileLogger("Migration");
+        Application.EnableVisualStyles();
+        AppContext.mainForm = new MigrationForm();
+        Application.Run(AppContext.mainForm);
+    }
 }
