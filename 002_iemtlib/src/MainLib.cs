@@ -1072,17 +1072,14 @@ namespace iemtlib
                     PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
                     GroupPrincipal pu = ps.FindOne() as GroupPrincipal;
 
-                    // When the group is not found nothing is added, yet the result below still
-                    // reports success.
                     if (pu != null)
                     {
                         // здесь можно указывать тип учетной записи
                         pu.Members.Add(pc, IdentityType.SamAccountName, user_name);
                         pu.Save();
+                        ret.State = StateResultConst.SRC_SUCCESS;
+                        ret.Message = "Added.";
                     }
-
-                    ret.State = StateResultConst.SRC_SUCCESS;
-                    ret.Message = "Added.";
                 }
             }
             catch (Exception ex)
