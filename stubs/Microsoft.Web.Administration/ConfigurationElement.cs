@@ -11,14 +11,14 @@ namespace Microsoft.Web.Administration
     public class ConfigurationElement
     {
         internal readonly XmlElement Element;
-        // For a section read through a location path: the same section at the root, read when the
-        // location's element lacks an attribute.
-        internal readonly XmlElement Fallback;
+        // For a section read through a location path: the same section in the parent locations and
+        // at the root, nearest first, read when the location's element lacks an attribute.
+        internal readonly XmlElement[] Fallbacks;
 
-        internal ConfigurationElement(XmlElement element, XmlElement fallback = null)
+        internal ConfigurationElement(XmlElement element, params XmlElement[] fallbacks)
         {
             Element = element;
-            Fallback = fallback;
+            Fallbacks = fallbacks;
         }
 
         // There is no schema here, so an absent attribute reads as "" (IIS would give the schema default).
@@ -45,13 +45,16 @@ namespace Microsoft.Web.Administration
         public ConfigurationElementCollection GetCollection(string collectionName) =>
             GetChildElement(collectionName).GetCollection();
 
-        // The attribute text, or null when neither the element nor its fallback has it.
+        // The attribute text, or null when neither the element nor its fallbacks have it.
         internal string Read(string name)
         {
             if (Element.HasAttribute(name))
                 return Element.GetAttribute(name);
-            if (Fallback != null && Fallback.HasAttribute(name))
-                return Fallback.GetAttribute(name);
+            foreach (XmlElement fallback in Fallbacks)
+            {
+                if (fallback.HasAttribute(name))
+                    return fallback.GetAttribute(name);
+            }
             return null;
         }
 
@@ -70,7 +73,7 @@ namespace Microsoft.Web.Administration
 
     public class ConfigurationSection : ConfigurationElement
     {
-        internal ConfigurationSection(XmlElement element, XmlElement fallback) : base(element, fallback) { }
+        internal ConfigurationSection(XmlElement element, params XmlElement[] fallbacks) : base(element, fallbacks) { }
     }
 
     public sealed class ConfigurationAttributeCollection : IEnumerable<ConfigurationAttribute>
@@ -109,12 +112,34 @@ namespace Microsoft.Web.Administration
 
         public string Name { get; }
 
-        // The attribute text, or null when the XML does not have the attribute.
+        // The attribute text, or null when the XML does not have the attribute. IIS gives enum
+        // attributes as numbers: the FTP authorization rule's accessType (Allow, Deny) and
+        // permissions flags (Read, Write), which callers read as numbers, are given so here.
         public object Value
         {
-            get => owner.Read(Name);
+            get
+            {
+                string text = owner.Read(Name);
+                if (text == null || !EnumValues.TryGetValue(Name, out string[] names))
+                    return text;
+                int value = 0;
+                foreach (string part in text.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int index = Array.FindIndex(names, n => n.Equals(part.Trim(), StringComparison.OrdinalIgnoreCase));
+                    if (index < 0)
+                        return text;
+                    value |= Name == "permissions" ? 1 << index : index;
+                }
+                return value;
+            }
             set => owner[Name] = value;
         }
+
+        static readonly Dictionary<string, string[]> EnumValues = new Dictionary<string, string[]>
+        {
+            ["accessType"] = new[] { "Allow", "Deny" },
+            ["permissions"] = new[] { "Read", "Write" }
+        };
 
         public ConfigurationAttributeSchema Schema => new ConfigurationAttributeSchema();
     }

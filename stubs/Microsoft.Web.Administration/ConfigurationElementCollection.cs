@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Xml;
 
 namespace Microsoft.Web.Administration
@@ -48,9 +49,32 @@ namespace Microsoft.Web.Administration
 
         public T Add(T element) => AddAt(Count, element);
 
-        // Inserts before the item at index; an index past the end goes after the last item.
+        // The attribute IIS keeps unique among the items of the collections callers fill.
+        string KeyName
+        {
+            get
+            {
+                switch (ItemTag)
+                {
+                    case "site":
+                    case "add" when Element.Name == "applicationPools":
+                        return "name";
+                    case "application":
+                    case "virtualDirectory":
+                        return "path";
+                    default: return null;
+                }
+            }
+        }
+
+        // Inserts before the item at index; an index past the end goes after the last item. Like
+        // IIS, refuses an item whose key another item already has.
         public T AddAt(int index, T element)
         {
+            string key = KeyName;
+            if (key != null && element.Element.HasAttribute(key) && Find(key, element.Element.GetAttribute(key)) != null)
+                throw new COMException("Cannot add duplicate collection entry of type '" + element.Element.Name
+                    + "' with unique key attribute '" + key + "' set to '" + element.Element.GetAttribute(key) + "'");
             List<XmlElement> items = Items();
             if (index < items.Count)
                 Element.InsertBefore(element.Element, items[index]);

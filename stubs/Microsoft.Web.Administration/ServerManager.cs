@@ -35,9 +35,14 @@ namespace Microsoft.Web.Administration
         public Configuration GetApplicationHostConfiguration() => host;
 
         // The web.config in the folder of the site's root virtual directory; a missing file starts empty.
+        // UpdateSite and UpdateSiteWebConfig ask for it before they check that the site exists: an
+        // unknown site gets an empty configuration that is never saved.
         public Configuration GetWebConfiguration(string siteName)
         {
-            string folder = Environment.ExpandEnvironmentVariables(Sites[siteName].Applications["/"].VirtualDirectories["/"].PhysicalPath);
+            Site site = Sites[siteName];
+            if (site == null)
+                return new Configuration(null, false);
+            string folder = Environment.ExpandEnvironmentVariables(site.Applications["/"].VirtualDirectories["/"].PhysicalPath);
             string path = Path.Combine(folder, "web.config");
             if (!webConfigs.TryGetValue(path, out Configuration config))
                 webConfigs[path] = config = new Configuration(path, File.Exists(path));
@@ -68,39 +73,60 @@ namespace Microsoft.Web.Administration
                 doc.LoadXml("<configuration/>");
         }
 
-        // The element at the slash path under <configuration>; missing elements are created.
-        public ConfigurationSection GetSection(string sectionPath) =>
-            new ConfigurationSection(Walk(doc.DocumentElement, sectionPath, true), null);
+        // The element at the slash path under <configuration>; missing elements are created. An
+        // empty path names no section and is refused, as IIS refuses a section it does not know.
+        public ConfigurationSection GetSection(string sectionPath)
+        {
+            if (string.IsNullOrEmpty(sectionPath))
+                throw new ArgumentException("No section path.", nameof(sectionPath));
+            return new ConfigurationSection(Walk(doc.DocumentElement, sectionPath, true));
+        }
 
         // The section inside <location path="..."> (created when missing). Attributes the location
-        // lacks are read from the same section at the root.
+        // lacks are inherited, as in IIS: from the parent locations' section ("Site/app" from
+        // "Site"), then from the section at the root.
         public ConfigurationSection GetSection(string sectionPath, string locationPath)
         {
             if (string.IsNullOrEmpty(locationPath))
                 return GetSection(sectionPath);
+            if (string.IsNullOrEmpty(sectionPath))
+                throw new ArgumentException("No section path.", nameof(sectionPath));
             string wanted = locationPath.TrimEnd('/');
             XmlElement root = doc.DocumentElement;
-            XmlElement location = null;
-            foreach (XmlNode node in root.ChildNodes)
-            {
-                if (node is XmlElement e && e.Name == "location"
-                    && string.Equals(e.GetAttribute("path").TrimEnd('/'), wanted, StringComparison.OrdinalIgnoreCase))
-                {
-                    location = e;
-                    break;
-                }
-            }
+            XmlElement location = FindLocation(wanted);
             if (location == null)
             {
                 location = doc.CreateElement("location");
                 location.SetAttribute("path", wanted);
                 root.AppendChild(location);
             }
-            return new ConfigurationSection(Walk(location, sectionPath, true), Walk(root, sectionPath, false));
+            List<XmlElement> parents = new List<XmlElement>();
+            for (int cut = wanted.LastIndexOf('/'); cut > 0; cut = wanted.LastIndexOf('/', cut - 1))
+            {
+                XmlElement parent = FindLocation(wanted.Substring(0, cut));
+                if (parent != null && Walk(parent, sectionPath, false) is XmlElement inherited)
+                    parents.Add(inherited);
+            }
+            if (Walk(root, sectionPath, false) is XmlElement top)
+                parents.Add(top);
+            return new ConfigurationSection(Walk(location, sectionPath, true), parents.ToArray());
+        }
+
+        XmlElement FindLocation(string path)
+        {
+            foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+            {
+                if (node is XmlElement e && e.Name == "location"
+                    && string.Equals(e.GetAttribute("path").TrimEnd('/'), path, StringComparison.OrdinalIgnoreCase))
+                    return e;
+            }
+            return null;
         }
 
         internal void Save()
         {
+            if (path == null)
+                return;
             string folder = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
