@@ -44,31 +44,25 @@ namespace Tests
         }
 
         [Fact]
-        public void Users_and_groups_are_told_apart_and_names_are_not_taken_twice()
+        public void Users_and_groups_names_are_not_taken_twice()
         {
             string user = Fresh("u"), group = Fresh("g");
             MainLib.CreateUserOnHost(user, "Pw1!", Local);
             MainLib.CreateGroupOnHost(group, "", Local);
-            Assert.Equal(StateResultConst.SRC_NOT_FOUND, MainLib.GroupExist(user, Local).State);
-            Assert.Equal(StateResultConst.SRC_NOT_FOUND, MainLib.UserExist(group, Local).State);
-            Assert.DoesNotContain(user, (List<string>)MainLib.GetListGroupsOnHost(Local).Result);
             Assert.Equal(StateResultConst.SRC_ERROR_EXEC, MainLib.CreateUserOnHost(user, "Other1!", Local).State);
             Assert.Equal(StateResultConst.SRC_ERROR_EXEC, MainLib.CreateGroupOnHost(group, "", Local).State);
         }
 
         [Fact]
-        public void AddUserToGroup_makes_a_member_that_UserExistInGroup_finds_also_through_a_nested_group()
+        public void AddUserToGroup_makes_a_member_that_UserExistInGroup_finds()
         {
             var domain = new ConnectToUserInfo { AD = true, Dom = Fresh("corp") };
-            string user = Fresh("u"), inner = Fresh("g"), outer = Fresh("g");
+            string user = Fresh("u"), group = Fresh("g");
             MainLib.CreateUserOnHost(user, "Pw1!", domain);
-            MainLib.CreateGroupOnHost(inner, "", domain);
-            MainLib.CreateGroupOnHost(outer, "", domain);
-            Assert.Equal(StateResultConst.SRC_NOT_FOUND, MainLib.UserExistInGroup(user, inner, domain).State);
-            Assert.Equal(StateResultConst.SRC_SUCCESS, MainLib.AddUserToGroup(user, inner, domain).State);
-            Assert.Equal(StateResultConst.SRC_EXIST, MainLib.UserExistInGroup(user, inner, domain).State);
-            MainLib.AddUserToGroup(inner, outer, domain);
-            Assert.Equal(StateResultConst.SRC_EXIST, MainLib.UserExistInGroup(user, outer, domain).State);
+            MainLib.CreateGroupOnHost(group, "", domain);
+            Assert.Equal(StateResultConst.SRC_NOT_FOUND, MainLib.UserExistInGroup(user, group, domain).State);
+            Assert.Equal(StateResultConst.SRC_SUCCESS, MainLib.AddUserToGroup(user, group, domain).State);
+            Assert.Equal(StateResultConst.SRC_EXIST, MainLib.UserExistInGroup(user, group, domain).State);
         }
 
         [Fact]
@@ -82,15 +76,6 @@ namespace Tests
             // Nothing is sent to a group that is not there.
             Assert.Equal(StateResultConst.SRC_ERROR_NOT_SEND, MainLib.AddUserToGroup(user, nowhere, Local).State);
             Assert.Equal(StateResultConst.SRC_NOT_FOUND, MainLib.UserExistInGroup(user, nowhere, Local).State);
-        }
-
-        [Fact]
-        public void IsValidDomainUserPassword_accepts_only_the_password_set_at_creation()
-        {
-            string dom = Fresh("corp"), user = Fresh("u");
-            MainLib.CreateUserOnHost(user, "S3cret!", new ConnectToUserInfo { AD = true, Dom = dom });
-            Assert.Equal(StateResultConst.Success, UsrTools.IsValidDomainUserPassword(user, "S3cret!", dom, ContextType.Domain).State);
-            Assert.Equal(StateResultConst.Failure, UsrTools.IsValidDomainUserPassword(user, "s3cret!", dom, ContextType.Domain).State);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("IIS_APPHOST_CONFIG", config);
             // The caller hands in the section names (nothing in iemtlib fills them).
             IIsMan.iis_sections = new List<string> { Anon, "system.webServer/staticContent", "system.webServer/security/requestFiltering",
-                "system.webServer/directoryBrowse", "system.webServer/defaultDocument", "system.applicationHost/log" };
+                "system.webServer/directoryBrowse", "system.webServer/defaultDocument", "system.applicationHost/log", "configProtectedData" };
             IIsMan.iis_meta_ntfs_paths = null;
         }
 
@@ -170,8 +170,13 @@ namespace Tests
             var root = new IIsSiteApplication { Path = "/" };
             root.VirtualDir.Add(new IIsSiteVirtualDirectory { Path = "/new", PhysicalPath = dir + "/new" });
             site.Applications.Add(root);
+            root.VirtualDir[0].ConfigData.Add(Node("virtualDirectory", "logonMethod", "Network"));
             site.Applications.Add(new IIsSiteApplication { Path = "/api", PhysicalPath = dir + "/api", Pool = "ShopPool" });
-            Assert.Equal(StateResultConst.Success, IIsMan.UpdateSite(site, local, out long apps, out long vdirs, 0, 0, 0).State);
+            StateResultObject r = IIsMan.UpdateSite(site, local, out long apps, out long vdirs, 0, 0, 0);
+            Assert.Equal(StateResultConst.Success, r.State);
+            // Metainfo: none for the root application, applied to /new, none for /api.
+            Assert.Equal(new[] { StateResultConst.NOCHANGE, StateResultConst.ST_DONE, StateResultConst.NOCHANGE },
+                r.ChildSRO.Where(c => c.Message == "Not changed." || c.Message.StartsWith("Metainfo has been created: ")).Select(c => c.State).ToArray());
             Assert.Equal(2, apps);
             Assert.Equal(1, vdirs);
             Assert.Equal(new[] { "*:8080:", "*:8090:shop.local" }, Each(Shop("bindings/binding"), "bindingInformation"));
@@ -270,12 +275,14 @@ namespace Tests
                 Node(Anon, "enabled", "false"),
                 Node("system.webServer/staticContent/mimeMap", "fileExtension", ".webp", "mimeType", "image/webp"),
                 Node("system.applicationHost/log/centralW3CLogFile", "enabled", "true"),
-                Node(BakExt, "fileExtension", ".bak", "allowed", "false") })
+                Node(BakExt, "fileExtension", ".bak", "allowed", "false"),
+                Node("configProtectedData/providers/add", "name", "P1", "type", "T1") })
                 Assert.Equal(StateResultConst.Success, IIsMan.create_update_host_info(node, local).State);
             Assert.Equal("false IUSR", Attrs("/configuration/" + Anon, "enabled", "userName"));
             Assert.Equal("image/webp", Attrs("/configuration/system.webServer/staticContent/mimeMap[@fileExtension='.webp']", "mimeType"));
             Assert.Equal("true", Attrs("/configuration/system.applicationHost/log/centralW3CLogFile", "enabled"));
             Assert.Equal("false", Attrs("/configuration/" + BakExt, "allowed"));
+            Assert.Equal("T1", Attrs("/configuration/configProtectedData/providers/add[@name='P1']", "type"));   // a one-segment section
         }
 
         [Fact]
@@ -353,11 +360,17 @@ namespace Tests
         public void Ntfs_FromFtpRulesAndAnonymousUsersOfMigratedSites()
         {
             AddFtpSite();
+            File.WriteAllText(config, File.ReadAllText(config)
+                .Replace("password=\"old\" />\n        </application>", "password=\"old\" />\n        </application><application path=\"/blog\" applicationPool=\"ShopPool\"><virtualDirectory path=\"/\" physicalPath=\""
+                    + dir + "/blog\" /></application>")
+                .Replace("</configuration>", "<location path=\"Shop/blog\"><system.webServer><security><authentication><anonymousAuthentication userName=\"bloganon\" />"
+                    + "</authentication></security></system.webServer></location></configuration>"));
             List<NtfsOverIIs> list = IIsMan.get_all_ntfs_from_iis(new List<IIsConfigSite> { new IIsConfigSite { SiteName = "shop" } }, local);
             // Default Web Site is not migrated; Shop/files inherits the anonymous user of location Shop.
             Assert.Equal(new[] {
                 "Shop/ shopanon user R access0 type0 ShopPool",
                 "Shop/files shopanon user R access0 type0 ShopPool",
+                "Shop/ bloganon user R access0 type0 ShopPool",
                 "Ftp1/ ftpgroup group RW access0 type1 DefaultAppPool",
                 "Ftp1/ u1 user R access0 type1 DefaultAppPool",
                 "Ftp1/ u2 user R access0 type1 DefaultAppPool",

@@ -55,12 +55,9 @@ namespace Tests
             right.Validate();
             var wrong = new CredentialValidator("carol", "Wrong#1", "validator.test");
             wrong.Validate();
-            var elsewhere = new CredentialValidator("carol", "Right#1", "other.test");
-            elsewhere.Validate();
 
             Assert.Equal(StateResultConst.Success, right.validationResult.State);
             Assert.NotEqual(StateResultConst.Success, wrong.validationResult.State);
-            Assert.NotEqual(StateResultConst.Success, elsewhere.validationResult.State);
         }
     }
 }

@@ -438,10 +438,8 @@ namespace iemtlib
                         res = ls_path;
                         break;
                     }
-                    // The candidate shrinks one segment per pass. Because the first pass tests the
-                    // full path and i starts at Count, the first Join repeats the full path; the
-                    // one-segment prefix is never tested.
-                    ls_path = string.Join("/", arr_items, 0, i);
+                    // The candidate shrinks one segment per pass, down to the first segment.
+                    ls_path = string.Join("/", arr_items, 0, i - 1);
                 }
             }
             return res;
@@ -1002,8 +1000,8 @@ namespace iemtlib
         /// Sets attributes from non-local nodes onto item or onto a child reached by each node's
         /// path. Verb paths add new elements, as described in get_child_element_by_path. Nodes
         /// whose path has no "/" apply to item itself. The "name" attribute is skipped so an
-        /// element's key is never renamed. changed is never set, so a successful run returns
-        /// NOCHANGE; only ST_ERROR signals failure.
+        /// element's key is never renamed. A run that applied attributes returns ST_DONE, one that
+        /// applied none NOCHANGE; only ST_ERROR signals failure.
         /// </summary>
         public static StateResultObject create_meta_info_iis(ConfigurationElement item, List<IIsConfigNodeData> data)
         {
@@ -1034,7 +1032,6 @@ namespace iemtlib
                         {
                             ce = get_child_element_by_path(item, xml_path_schema, c_data.ConfigType, c_data.Attributes);
                         }
-                        changed = false;
                         if (c_data.Attributes.Count > 0)
                         {
                             if (c_data.IisSchemaPath.IndexOf('/') == -1)
@@ -1073,6 +1070,7 @@ namespace iemtlib
                                     }
                                 }
                                 sro.ChildSRO.Add(new StateResultObject(StateResultConst.S, "Attr: " + c_data.DebugAttributesToString(), null, "meta-attr"));
+                                changed = true;
                             }
                         }
                     }
@@ -2392,7 +2390,7 @@ namespace iemtlib
                             string app_name = app.Path;
                             foreach (VirtualDirectory vdir in app.VirtualDirectories)
                             {
-                                string vd_path_composed = s.Name + vdir.Path;
+                                string vd_path_composed = s.Name + app.Path.TrimEnd('/') + vdir.Path.TrimEnd('/');
                                 string vd_phys_path = vdir.PhysicalPath;
                                 ConfigurationSection section = cfg.GetSection("system.ftpServer/security/authorization", vd_path_composed);
                                 if (section != null)
@@ -2474,9 +2472,9 @@ namespace iemtlib
                             string app_name = app.Path;
                             foreach (VirtualDirectory vdir in app.VirtualDirectories)
                             {
-                                // The root virtual directory uses the bare site name as its
-                                // location, while nested ones append their path.
-                                string tmp = vdir.Path == "/" ? s.Name : s.Name + vdir.Path;
+                                // The location is site + application path + vdir path; the root
+                                // vdir of the root application uses the bare site name.
+                                string tmp = s.Name + app.Path.TrimEnd('/') + vdir.Path.TrimEnd('/');
                                 string tmp_phys_path = vdir.PhysicalPath;
                                 ConfigurationSection section = cfg.GetSection("system.webServer/security/authentication/anonymousAuthentication", tmp);
                                 if (section != null)
