@@ -92,6 +92,9 @@ namespace Tests
         {
             LoadFile("shopanon\tp1\tSuccess\t0", "pooluser\tp2\tSuccess\t5", "other\tp3\tSuccess\t0");
             Assert.Equal(new[] { "pool", "web-site" }, Get<CheckedListBox>("chkTypeUsers").Items.Cast<object>().Select(x => x.ToString()));
+            // A second file replaces the first one's rows.
+            LoadFile("vdiruser\tp4\tSuccess\t3");
+            Assert.Equal(new[] { "virt-dir" }, Get<CheckedListBox>("chkTypeUsers").Items.Cast<object>().Select(x => x.ToString()));
         }
 
         [Fact]

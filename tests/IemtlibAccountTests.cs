@@ -112,7 +112,7 @@ namespace Tests
         }
 
         [Fact]
-        public void On_Server_Core_the_checks_go_through_WMI_whose_failure_reads_as_not_found()
+        public void On_Server_Core_the_checks_go_through_WMI_whose_failure_reads_as_an_error()
         {
             var core = new ConnectToUserInfo { IsServerCore = true };
             string user = Fresh("u"), group = Fresh("g");
@@ -121,9 +121,8 @@ namespace Tests
             MainLib.AddUserToGroup(user, group, core);
             var results = new[] { MainLib.UserExist(user, core), MainLib.GroupExist(group, core), MainLib.UserExistInGroup(user, group, core) };
             Assert.Equal(new[] { "UserExistByWMI", "GroupExistByWMI", "UserExistInGroupByWMI" }, results.Select(r => r.ItemDescription));
-            // WMI cannot connect here; the WMI variants then keep their "not found" result, though
-            // the account store holds both.
-            Assert.All(results, r => Assert.Equal(StateResultConst.SRC_NOT_FOUND, r.State));
+            // WMI cannot connect here, so no "not found" is claimed, though the account store holds both.
+            Assert.All(results, r => Assert.Equal(StateResultConst.SRC_ERROR_EXEC, r.State));
         }
     }
 }

@@ -32,7 +32,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("IIS_APPHOST_CONFIG", config);
             // The caller hands in the section names (nothing in iemtlib fills them).
             IIsMan.iis_sections = new List<string> { Anon, "system.webServer/staticContent", "system.webServer/security/requestFiltering",
-                "system.webServer/directoryBrowse", "system.webServer/defaultDocument", "system.applicationHost/log", "configProtectedData" };
+                "system.webServer/directoryBrowse", "system.webServer/defaultDocument", "system.applicationHost/log", "configProtectedData", "system.applicationHost/applicationPools" };
             IIsMan.iis_meta_ntfs_paths = null;
         }
 
@@ -102,20 +102,21 @@ namespace Tests
         {
             const string handlers = "system.webServer/handlers/add";
             var newNodes = Nodes(
-                Node(handlers, "name", "PHP", "verb", "GET,HEAD,POST", "scriptProcessor", @"c:\php\php-cgi.exe"),
+                Node(handlers, "name", "PHP", "verb", "GET,HEAD,POST", "responseBufferLimit", "4194304", "scriptProcessor", @"c:\php\php-cgi.exe"),
                 Node("system.webServer/staticContent/mimeMap", "fileExtension", ".css", "mimeType", "text/css"));
             var oldNodes = Nodes(
-                Node(handlers, "name", "php", "verb", "POST,GET", "scriptProcessor", @"d:\php\php-cgi.exe"),
+                Node(handlers, "name", "php", "verb", "POST,GET", "responseBufferLimit", "419430", "scriptProcessor", @"d:\php\php-cgi.exe"),
                 Node("system.webServer/staticContent/mimeMap", "fileExtension", ".woff", "mimeType", "font/woff"),
                 Node("system.webServer/asp"));
             var cmp = new CmpIIS(newNodes, oldNodes);
             cmp.Compare();
-            // Every piece of "POST,GET" is in the destination's verb list: only the processor differs,
-            // and its source file is not on this machine.
+            // Every piece of "POST,GET" is in the destination's verb list. The buffer limit differs though
+            // the source value is part of the destination's, and the processor differs, its source file
+            // not on this machine.
             Assert.Equal(2, cmp.Items.Count);
             Assert.Same(newNodes[0], cmp.Items[0].NewNode);
             Assert.Equal(@"d:\php\php-cgi.exe", cmp.Items[0].FilePath);
-            Assert.Equal("scriptProcessor=d:\\php\\php-cgi.exe \r\n \r\n File or path not found: d:\\php\\php-cgi.exe", cmp.Items[0].DiffTxt);
+            Assert.Equal("responseBufferLimit=419430 \r\nscriptProcessor=d:\\php\\php-cgi.exe \r\n \r\n File or path not found: d:\\php\\php-cgi.exe", cmp.Items[0].DiffTxt);
             // The key ".woff" is on no destination node of that path; the attribute-less node is not reported.
             Assert.Equal("Destination: Attr not found", cmp.Items[1].Info);
             Assert.Null(cmp.Items[1].NewNode);
@@ -276,13 +277,17 @@ namespace Tests
                 Node("system.webServer/staticContent/mimeMap", "fileExtension", ".webp", "mimeType", "image/webp"),
                 Node("system.applicationHost/log/centralW3CLogFile", "enabled", "true"),
                 Node(BakExt, "fileExtension", ".bak", "allowed", "false"),
-                Node("configProtectedData/providers/add", "name", "P1", "type", "T1") })
+                Node("configProtectedData/providers/add", "name", "P1", "type", "T1"),
+                Node("system.applicationHost/applicationPools/applicationPoolDefaults/processModel", "idleTimeout", "00:10:00"),
+                Node("system.applicationHost/applicationPools/applicationPoolDefaults/processModel", "maxProcesses", "2") })
                 Assert.Equal(StateResultConst.Success, IIsMan.create_update_host_info(node, local).State);
             Assert.Equal("false IUSR", Attrs("/configuration/" + Anon, "enabled", "userName"));
             Assert.Equal("image/webp", Attrs("/configuration/system.webServer/staticContent/mimeMap[@fileExtension='.webp']", "mimeType"));
             Assert.Equal("true", Attrs("/configuration/system.applicationHost/log/centralW3CLogFile", "enabled"));
             Assert.Equal("false", Attrs("/configuration/" + BakExt, "allowed"));
             Assert.Equal("T1", Attrs("/configuration/configProtectedData/providers/add[@name='P1']", "type"));   // a one-segment section
+            // "applicationPools" holds no verb: both nodes set the one processModel element.
+            Assert.Equal("00:10:00 2", Attrs("//applicationPoolDefaults/processModel", "idleTimeout", "maxProcesses"));
         }
 
         [Fact]
@@ -330,11 +335,14 @@ namespace Tests
                 IIsMan.create_meta_info_location("Shop", Nodes(Node(Anon, "userName", "remote", "password", "r")), host, null, remote);
                 // "/t" parameters after the location name become attributes of the node.
                 IIsMan.create_meta_info_location("Shop /tenabled=false", Nodes(Node(Anon, "logonMethod", "Batch")), host, null, local);
+                // A path segment that starts with "t" is part of the location name.
+                IIsMan.create_meta_info_location("Shop/tools", Nodes(Node(Anon, "userName", "toolsanon")), host, null, local);
                 Assert.Equal(StateResultConst.Failure, IIsMan.create_meta_info_location("", Nodes(), host, null, local).State);
                 mngr.CommitChanges();
             }
             Assert.Equal(1, All(config, "/configuration/location[@path='Shop']/" + BakExt).Count);
             Assert.Equal("shopanon old false Batch", Attrs("/configuration/location[@path='Shop']/" + Anon, "userName", "password", "enabled", "logonMethod"));
+            Assert.Equal("toolsanon", Attrs("/configuration/location[@path='Shop/tools']/" + Anon, "userName"));
         }
 
         [Fact]

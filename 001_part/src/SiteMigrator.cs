@@ -823,7 +823,7 @@ internal sealed class SiteMigrator
 		}
 		foreach (MigrateUserItem user in migrateUsers)
 		{
-			if (!string.IsNullOrEmpty(user.Password))
+			if (string.IsNullOrEmpty(user.Password))
 			{
 				continue;
 			}
@@ -1487,9 +1487,9 @@ internal sealed class SiteMigrator
 		{
 			string bareSiteName = MainLib.GetSiteNameWithOutBracket(siteName);
 			Microsoft.Web.Administration.ServerManager serverManager = null;
-			// The using block disposes only the first manager. On a remote target, `serverManager`
-			// is replaced after the first commit, and later reads and the final commit go to that
-			// replacement.
+			// The using block disposes the first manager. On a remote target, `serverManager` is
+			// replaced after the first commit, and later reads and the final commit go to that
+			// replacement, which the using declaration after the swap disposes.
 			using (Microsoft.Web.Administration.ServerManager initialManager = serverManager = IIsMan.get_valid_server_manager(form.connectInfo))
 			{
 				Microsoft.Web.Administration.Configuration hostConfiguration = serverManager.GetApplicationHostConfiguration();
@@ -1514,6 +1514,7 @@ internal sealed class SiteMigrator
 					hostConfiguration = serverManager.GetApplicationHostConfiguration();
 					site = serverManager.Sites[bareSiteName];
 				}
+				using Microsoft.Web.Administration.ServerManager replacementManager = (serverManager != initialManager) ? serverManager : null;
 				Microsoft.Web.Administration.Configuration webConfiguration = serverManager.GetWebConfiguration(bareSiteName);
 				Microsoft.Web.Administration.Application application = site.Applications[appPath];
 				if (application == null)
@@ -1619,11 +1620,12 @@ internal sealed class SiteMigrator
 				{
 					if (form.connectInfo.IsRemote)
 					{
-						// The server-local root path is put back just before committing, so the
-						// rewritten path is never left as the stored path.
+						// The server-local root path is put back just before committing. If the
+						// method stops before this commit, the finally block restores it.
 						site.Applications[ResourceStrings.ResolveString(-1686467626)].VirtualDirectories[ResourceStrings.ResolveString(-1686467626)].PhysicalPath = originalPath;
 					}
 					serverManager.CommitChanges();
+					originalPath = string.Empty;
 				}
 			}
 			// Group membership is applied only when a group is chosen and differs from the value
@@ -1655,6 +1657,14 @@ internal sealed class SiteMigrator
 			result.Result = ex;
 			result.TypeResult = ex.GetType();
 			return result;
+		}
+		finally
+		{
+			// A root path rewritten for a remote target and not put back by the final commit.
+			if (!string.IsNullOrEmpty(originalPath))
+			{
+				result.ChildSRO.Add(IIsMan.restore_root_physical_path(MainLib.GetSiteNameWithOutBracket(siteName), originalPath, form.connectInfo));
+			}
 		}
 	}
 
@@ -2172,7 +2182,7 @@ internal sealed class SiteMigrator
 					}
 					else
 					{
-						rights = (entry.WindowsWrite ? (rights | FileSystemRights.Modify) : 0);
+						rights = (entry.WindowsWrite ? (rights | FileSystemRights.Modify) : rights);
 					}
 					try
 					{

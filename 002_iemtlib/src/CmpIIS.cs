@@ -104,18 +104,15 @@ namespace iemtlib
                                         string[] paramArr = srcVal.Split(new char[] { ',' });
                                         // Split always returns at least one element, so this
                                         // branch always runs and the else branch is never reached.
-                                        // Each comma-separated piece of the source value must
-                                        // occur somewhere in the destination value, so "a,b"
+                                        // Each comma-separated piece of the source value must be
+                                        // one of the destination value's pieces, so "a,b"
                                         // matches a destination of "b,a,c".
                                         if (paramArr.Length > 0) /* Если параметров несколько, то разбианем и ищем в каждом */
                                         {
                                             bool isNotFound = false;
                                             foreach(string pArr in paramArr)
                                             {
-                                                // IndexOf with a string argument uses the current
-                                                // culture, and it matches substrings, so a piece "a"
-                                                // is found inside "abc".
-                                                if (destVal.IndexOf(pArr) == -1)
+                                                if (Array.IndexOf(destVal.Split(new char[] { ',' }), pArr) == -1)
                                                 {
                                                     isNotFound = true;
                                                 }

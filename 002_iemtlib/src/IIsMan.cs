@@ -133,15 +133,15 @@ namespace iemtlib
         }
 
         /// <summary>
-        /// True when "/verb" occurs anywhere after the first character. This is a substring test,
-        /// so "/address" counts as "/add".
+        /// True when a segment after the first character is a whole verb, so "/address" does not
+        /// count as "/add".
         /// </summary>
         static bool is_xml_verb(string path)
         {
             bool res = false;
             for (int i = 0; i < ARR_IIS_VERBS.Length; i++)
             {
-                res = path.LastIndexOf("/" + ARR_IIS_VERBS[i], StringComparison.OrdinalIgnoreCase) > 0;
+                res = (path + "/").LastIndexOf("/" + ARR_IIS_VERBS[i] + "/", StringComparison.OrdinalIgnoreCase) > 0;
                 if (res) break;
             }
             return res;
@@ -829,12 +829,12 @@ namespace iemtlib
                         {
                             // loc_name may carry "/t"-separated "name=value" pairs after the
                             // location path. They are split off, and the location name is cut back
-                            // to the part before the first "/t". For example, "Site/app
+                            // to the part before the first " /t". For example, "Site/app
                             // /tenabled=true" gives location "Site/app" plus attribute
                             // enabled=true. loc_name is reassigned, so only the first node that
                             // reaches this point is parsed. The pairs are appended to that node's
                             // attribute list, which changes the caller's data.
-                            int idx_lp = loc_name.IndexOf("/t");
+                            int idx_lp = loc_name.IndexOf(" /t");
                             if (idx_lp > 0)
                             {
                                 string str_loc_params = loc_name.Substring(idx_lp).Trim();
@@ -1140,6 +1140,7 @@ namespace iemtlib
                 sro.Message = "EXP. Error on create pool [" + attr_vals + "]. Msg: " + EE.ToString();
                 sro.Result = EE;
                 sro.TypeResult = EE.GetType();
+                sro.State = StateResultConst.ST_ERROR;
             }
             return sro;
         }
@@ -1395,15 +1396,15 @@ namespace iemtlib
             try
             {
                 ServerManager mngr = null;
-                // The ServerManager assigned here is the only one the using block disposes. The
-                // remote branch below replaces mngr with a fresh manager after the first commit,
-                // and that second instance is not disposed by this statement.
+                // The ServerManager assigned here is the one the using block disposes. The remote
+                // branch below replaces mngr with a fresh manager after the first commit, and the
+                // using declaration after that branch disposes the second instance.
                 using (ServerManager SMS = mngr = get_valid_server_manager(ctui))
                 {
                     Configuration cfg = mngr.GetApplicationHostConfiguration();
                     Configuration cfg_site = null;
                     Site s = mngr.Sites[site.SiteName];
-                    if (ctui.IsRemote)
+                    if (ctui.IsRemote && s != null)
                     {
                         // For a remote server, the root virtual directory's physical path is
                         // temporarily rewritten through RemoteIO.ReplaceWindowsDisk and committed.
@@ -1419,6 +1420,7 @@ namespace iemtlib
                         cfg = mngr.GetApplicationHostConfiguration();
                         s = mngr.Sites[site.SiteName];
                     }
+                    using ServerManager replaced = (mngr != SMS) ? mngr : null;
                     // The per-site web configuration is taken from the manager that is current
                     // after the remote swap. Location and site-level edits below write to either
                     // this configuration or cfg, depending on each node's ConfigType.
@@ -1640,11 +1642,43 @@ namespace iemtlib
                 sro.Result = EE;
                 sro.TypeResult = EE.GetType();
                 sro.State = StateResultConst.ST_ERROR;
+                if (!string.IsNullOrEmpty(pop_php))
+                {
+                    sro.ChildSRO.Add(restore_root_physical_path(site.SiteName, pop_php, ctui));
+                }
             }
             // The out counters are assigned after the try/catch, so callers get partial counts
             // even when an exception stops processing.
             cs = cntApp;
             cv = cntVDir;
+            return sro;
+        }
+
+        /// <summary>
+        /// Writes path back as the physical path of the site's root virtual directory and commits.
+        /// A remote update that stops after committing its rewritten root path calls this.
+        /// </summary>
+        public static StateResultObject restore_root_physical_path(string site_name, string path, ConnectToUserInfo ctui)
+        {
+            StateResultObject sro = new StateResultObject(StateResultConst.ST_INFO, "");
+            sro.ItemDescription = SysAppInfo.GetMethodName();
+            try
+            {
+                using (ServerManager mngr = get_valid_server_manager(ctui))
+                {
+                    mngr.Sites[site_name].Applications["/"].VirtualDirectories["/"].PhysicalPath = path;
+                    mngr.CommitChanges();
+                }
+                sro.State = StateResultConst.ST_DONE;
+                sro.Message = "Root physical path restored [" + site_name + "," + path + "]";
+            }
+            catch (Exception EE)
+            {
+                sro.Message = "EXP. Error on restore root physical path [" + site_name + "," + path + "]. Msg: " + EE.ToString();
+                sro.Result = EE;
+                sro.TypeResult = EE.GetType();
+                sro.State = StateResultConst.ST_ERROR;
+            }
             return sro;
         }
 
@@ -2205,7 +2239,7 @@ namespace iemtlib
                     Site s = mngr.Sites[site.SiteName];
                     Configuration cfg_web = null;
 
-                    if (ctui.IsRemote)
+                    if (ctui.IsRemote && s != null)
                     {
                         pop_phyc = s.Applications["/"].VirtualDirectories["/"].PhysicalPath;
                         s.Applications["/"].VirtualDirectories["/"].PhysicalPath = RemoteIO.ReplaceWindowsDisk(pop_phyc, ctui.Srv);
@@ -2214,6 +2248,7 @@ namespace iemtlib
                         cfg = mngr.GetApplicationHostConfiguration();
                         s = mngr.Sites[site.SiteName];
                     }
+                    using ServerManager replaced = (mngr != SMS) ? mngr : null;
                     cfg_web = mngr.GetWebConfiguration(site.SiteName);
 
                     if (s != null)
@@ -2347,6 +2382,10 @@ namespace iemtlib
                 sro_main.Result = EE;
                 sro_main.TypeResult = EE.GetType();
                 sro_main.State = StateResultConst.ST_ERROR;
+                if (!string.IsNullOrEmpty(pop_phyc))
+                {
+                    sro_main.ChildSRO.Add(restore_root_physical_path(site.SiteName, pop_phyc, ctui));
+                }
             }
             return sro_main;
         }

@@ -705,11 +705,11 @@ namespace iemtlib
                 {
                     using (PrincipalContext pc = CtxHost.GetPrincipalContext(ctui))
                     {
-                        GroupPrincipal gp = new GroupPrincipal(pc);
+                        using GroupPrincipal gp = new GroupPrincipal(pc);
                         gp.Name = group_name;
 
-                        PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
-                        Principal pu = ps.FindOne();
+                        using PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
+                        using Principal pu = ps.FindOne();
 
                         if (pu != null)
                         {
@@ -782,6 +782,12 @@ namespace iemtlib
 
 
                     }
+                }
+                // A failed WMI connection or query is an error, not a missing account.
+                if (sr1.State == StateResultConst.SRC_ERROR_EXEC)
+                {
+                    ret.State = StateResultConst.SRC_ERROR_EXEC;
+                    ret.Message = "ERROR WMI - found group on host: " + group + ", " + sr1.Message;
                 }
             }
             catch (Exception ex)
@@ -876,6 +882,12 @@ namespace iemtlib
 
 
                 }
+                // A failed WMI connection or query is an error, not a missing account.
+                if (sr1.State == StateResultConst.SRC_ERROR_EXEC)
+                {
+                    ret.State = StateResultConst.SRC_ERROR_EXEC;
+                    ret.Message = "ERROR WMI - found user " + user + " in group " + group + ", " + sr1.Message;
+                }
             }
             catch (Exception ex)
             {
@@ -912,12 +924,12 @@ namespace iemtlib
 
                     using (PrincipalContext pc = CtxHost.GetPrincipalContext(ctui))
                     {
-                        GroupPrincipal gp = new GroupPrincipal(pc);
+                        using GroupPrincipal gp = new GroupPrincipal(pc);
                         gp.Name = group_name;
 
                         // FindOne with a filter that sets only Name finds the first principal of
-                        // that type with that name; the searcher is never disposed.
-                        PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
+                        // that type with that name.
+                        using PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
                         GroupPrincipal pu = ps.FindOne() as GroupPrincipal;
 
                         if (pu != null)
@@ -988,6 +1000,12 @@ namespace iemtlib
                 }
 
 
+                // A failed WMI connection or query is an error, not a missing account.
+                if (sr1.State == StateResultConst.SRC_ERROR_EXEC)
+                {
+                    ret.State = StateResultConst.SRC_ERROR_EXEC;
+                    ret.Message = "ERROR WMI - found user on host: " + user_name + ", " + sr1.Message;
+                }
             }
             catch (Exception ex)
             {
@@ -1022,12 +1040,12 @@ namespace iemtlib
                 {
                     using (PrincipalContext pc = CtxHost.GetPrincipalContext(ctui))
                     {
-                        UserPrincipal up = new UserPrincipal(pc);
+                        using UserPrincipal up = new UserPrincipal(pc);
                         // Поиск
                         up.Name = user_name;
 
-                        PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = up };
-                        Principal pu = ps.FindOne();
+                        using PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = up };
+                        using Principal pu = ps.FindOne();
 
                         if (pu != null)
                         {
@@ -1066,11 +1084,11 @@ namespace iemtlib
             {
                 using (PrincipalContext pc = CtxHost.GetPrincipalContext(ctui))
                 {
-                    GroupPrincipal gp = new GroupPrincipal(pc);
+                    using GroupPrincipal gp = new GroupPrincipal(pc);
                     gp.Name = group_name;
 
-                    PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
-                    GroupPrincipal pu = ps.FindOne() as GroupPrincipal;
+                    using PrincipalSearcher ps = new PrincipalSearcher() { QueryFilter = gp };
+                    using GroupPrincipal pu = ps.FindOne() as GroupPrincipal;
 
                     if (pu != null)
                     {
@@ -1890,7 +1908,7 @@ namespace iemtlib
 
             try
             {
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ASP.NET");
+                using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ASP.NET");
 
                 // Every subkey whose name matches "4.0" is visited and the last match wins, so
                 // with several matching framework builds the path comes from whichever the
@@ -1985,10 +2003,14 @@ namespace iemtlib
             {
                 foreach (XmlNode c in n.ChildNodes)
                 {
-                    // Only one level of prefix is kept: a section two groups deep is recorded as
-                    // "innerGroup/section", without the outer group's name. Every child is assumed
-                    // to have a name attribute, so comment or whitespace nodes would throw.
+                    // The path names every enclosing group: a section two groups deep is recorded
+                    // as "outerGroup/innerGroup/section". Every child is assumed to have a name
+                    // attribute, so comment or whitespace nodes would throw.
                     string s = n.Attributes["name"].Value + "/" + c.Attributes["name"].Value;
+                    for (XmlNode p = n.ParentNode; p.Name != "configSections"; p = p.ParentNode)
+                    {
+                        s = p.Attributes["name"].Value + "/" + s;
+                    }
                     v.Add(s);
 
                     ret = get_child_node_xml(c, v);

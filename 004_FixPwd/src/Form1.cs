@@ -86,7 +86,7 @@ namespace FixPwd
 
         void open_and_parse_file()
         {
-            tvFixList.Nodes.Clear(); lstUsers.Items.Clear();
+            tvFixList.Nodes.Clear(); lstUsers.Items.Clear(); list_parsed.Clear();
             string path = txtPwdFile.Text;
             if (!File.Exists(path))
                 return;
@@ -97,16 +97,16 @@ namespace FixPwd
                 while ((line = sr.ReadLine()) != null)
                 {
                     // Each line holds user, password, state and type code, separated by tabs.
-                    // Extra columns are ignored, and lines with fewer than four fields are
-                    // skipped.
+                    // Extra columns are ignored, and lines with fewer than four fields or a
+                    // type code that is not a number are skipped.
                     string[] splt = line.Trim().Split('\t');
-                    if (splt.Length >= 4)
+                    if (splt.Length >= 4 && short.TryParse(splt[3].Trim(), out short type_item))
                     {
                         PwdItem it = new PwdItem();
                         it.User = splt[0].Trim();
                         it.Pwd = splt[1].Trim();
                         it.State = splt[2].Trim();
-                        it.TypeItem = Convert.ToInt16(splt[3].Trim());
+                        it.TypeItem = type_item;
                         it.TypeItemText = convert_type_item(it.TypeItem);
                         // A type code outside -1..8 maps to an empty label, so that row is
                         // dropped. For example, a row with code 9 never reaches the list.
@@ -416,12 +416,12 @@ namespace FixPwd
                 // The WinNT provider binds to the local machine's account database, so only local
                 // accounts are found. If the user is absent, Find throws and the catch logs the
                 // message.
-                DirectoryEntry localMachine = new DirectoryEntry("WinNT://" + Environment.MachineName + ",Computer");
-                DirectoryEntry admin = localMachine.Children.Find(user, "User");
+                using DirectoryEntry localMachine = new DirectoryEntry("WinNT://" + Environment.MachineName + ",Computer");
+                using DirectoryEntry admin = localMachine.Children.Find(user, "User");
                 admin.Invoke("SetPassword", new object[] { pwd });
-                admin.Invoke("Put", new object[] { "UserFlags", 0x10000 });//PwdNeverExpires
+                admin.Invoke("Put", new object[] { "UserFlags", (int)admin.Properties["UserFlags"].Value | 0x10000 });//PwdNeverExpires
                 // SetPassword takes effect immediately, and CommitChanges persists the UserFlags
-                // value set by Put.
+                // value set by Put: the account's flags plus PwdNeverExpires.
                 admin.CommitChanges();
                 log_write("Update password for [" + user + "]. Mode: " + mode + ". Msg: OK");
             }
