@@ -102,7 +102,7 @@ public sealed partial class MigrationForm
     /// Keeps one diagnostic line of SiteMigrator in the form's messages. Called from the worker
     /// thread, hence the lock.
     /// </summary>
-    public void rr(string line)
+    public void AddMessage(string line)
     {
         lock (this.syncLock)
         {
@@ -116,11 +116,11 @@ public sealed partial class MigrationForm
     /// Called by SiteMigrator on the worker thread when the run has finished: moves to the UI
     /// thread and marks the run as no longer running.
     /// </summary>
-    public void sl()
+    public void MigrationFinished()
     {
         if (this.InvokeRequired)
         {
-            this.Invoke(new CompletionHandler(this.sl));
+            this.Invoke(new CompletionHandler(this.MigrationFinished));
             return;
         }
         this.isRunning = false;

@@ -20,7 +20,7 @@ internal sealed class SiteMigrator
 
 	private MigrationForm form;
 
-	private w options;
+	private MigrationOptions options;
 
 	private object syncRoot;
 
@@ -36,7 +36,7 @@ internal sealed class SiteMigrator
 
 	private List<MigratePhysDirItem> physDirs;
 
-	public SiteMigrator(MigrationForm owner, w settings)
+	public SiteMigrator(MigrationForm owner, MigrationOptions settings)
 	{
 		form = owner;
 		options = settings;
@@ -228,16 +228,16 @@ internal sealed class SiteMigrator
 	/// </summary>
 	private void MigrateCertificates()
 	{
-		if (!options.zb)
+		if (!options.MigrateCertificates)
 		{
 			return;
 		}
 		SSL ssl = new SSL();
-		int rootCount = options.yo.Count((CertItemFile certFile) => certFile.IsRoot);
-		int nonRootCount = options.yo.Count - rootCount;
+		int rootCount = options.CertificateFiles.Count((CertItemFile certFile) => certFile.IsRoot);
+		int nonRootCount = options.CertificateFiles.Count - rootCount;
 		// The progress maximum counts only certificates that will be attempted. For example, with
 		// 5 files of which 2 are roots and `zc` off, the maximum is 3.
-		int total = ((!options.zc) ? nonRootCount : options.yo.Count);
+		int total = ((!options.InstallRootCertificates) ? nonRootCount : options.CertificateFiles.Count);
 		int progress = 0;
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
@@ -248,11 +248,11 @@ internal sealed class SiteMigrator
 		// discarded.
 		if (form.pendingMessages.Contains(ResourceStrings.ResolveString(-1686446258)))
 		{
-			foreach (CertItemFile certItem in options.yo)
+			foreach (CertItemFile certItem in options.CertificateFiles)
 			{
-				form.rr(ResourceStrings.ResolveString(-1686469188) + certItem.Cert.FriendlyName + ResourceStrings.ResolveString(-1686466624) + certItem.Cert.Subject + ResourceStrings.ResolveString(-1686466624) + certItem.Cert.Version + ResourceStrings.ResolveString(-1686462490));
-				form.rr(ResourceStrings.ResolveString(-1686446243) + certItem.Cert.GetCertHashString());
-				form.rr(ResourceStrings.ResolveString(-1686446207) + certItem.Cert.HasPrivateKey);
+				form.AddMessage(ResourceStrings.ResolveString(-1686469188) + certItem.Cert.FriendlyName + ResourceStrings.ResolveString(-1686466624) + certItem.Cert.Subject + ResourceStrings.ResolveString(-1686466624) + certItem.Cert.Version + ResourceStrings.ResolveString(-1686462490));
+				form.AddMessage(ResourceStrings.ResolveString(-1686446243) + certItem.Cert.GetCertHashString());
+				form.AddMessage(ResourceStrings.ResolveString(-1686446207) + certItem.Cert.HasPrivateKey);
 				string exportInfo = ResourceStrings.ResolveString(-1686446183);
 				try
 				{
@@ -263,10 +263,10 @@ internal sealed class SiteMigrator
 				{
 					exportInfo = exportInfo + ResourceStrings.ResolveString(-1686446126) + ex.Message;
 				}
-				form.rr(exportInfo + ResourceStrings.ResolveString(-1686468546));
+				form.AddMessage(exportInfo + ResourceStrings.ResolveString(-1686468546));
 			}
 		}
-		foreach (CertItemFile certFile in options.yo)
+		foreach (CertItemFile certFile in options.CertificateFiles)
 		{
 			// The limit is checked against successful adds only. Failed adds do not use up the
 			// allowance, so more than `limit` certificates may be attempted.
@@ -275,7 +275,7 @@ internal sealed class SiteMigrator
 				break;
 			}
 			string certDescription = ResourceStrings.ResolveString(-1686469188) + certFile.Cert.FriendlyName + ResourceStrings.ResolveString(-1686466624) + certFile.Cert.Subject + ResourceStrings.ResolveString(-1686466624) + certFile.Cert.Version + ResourceStrings.ResolveString(-1686462490);
-			if (certFile.IsRoot && options.zc)
+			if (certFile.IsRoot && options.InstallRootCertificates)
 			{
 				StateResultObject rootResult = ssl.Add(certFile.Cert, form.connectInfo, true, certFile.FileName);
 				LogResult(ResourceStrings.ResolveString(-1686446541), certDescription, (rootResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026), rootResult.Message);
@@ -555,9 +555,9 @@ internal sealed class SiteMigrator
 		ApplyAdministratorPolicy();
 		// Site users are created only when sites are migrated (`yt`) and `zi` is off. With `zi`
 		// set, the block at 566 marks anonymous access without a named user instead.
-		if (!options.zi && options.yt)
+		if (!options.UsePoolIdentity && options.MigrateWebSites)
 		{
-			List<MigrateUserItem> siteUsers = MainLib.GetUsersFromSites(options.yl);
+			List<MigrateUserItem> siteUsers = MainLib.GetUsersFromSites(options.WebSites);
 			foreach (MigrateUserItem siteUser in siteUsers)
 			{
 				if (migrateUsers.Find((MigrateUserItem known) => known.Username.Equals(siteUser.Username, StringComparison.OrdinalIgnoreCase)) == null)
@@ -567,7 +567,7 @@ internal sealed class SiteMigrator
 			}
 			// Exclusions are removed after merging, so an excluded name is dropped even if an
 			// earlier step added it.
-			foreach (string excludedName in options.ys)
+			foreach (string excludedName in options.ExcludedUserNames)
 			{
 				migrateUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(excludedName, StringComparison.OrdinalIgnoreCase));
 			}
@@ -613,7 +613,7 @@ internal sealed class SiteMigrator
 					// anonymous-auth node is scanned. When the configured anonymous user is this
 					// user, the site stores the name and password. An empty or missing user name
 					// only turns anonymous access on.
-					foreach (IIsConfigSite site in options.yl)
+					foreach (IIsConfigSite site in options.WebSites)
 					{
 						for (int locationIndex = 0; locationIndex < site.Locations.Count; locationIndex++)
 						{
@@ -660,9 +660,9 @@ internal sealed class SiteMigrator
 			}
 			SetMainProgress(total);
 		}
-		if (options.zi)
+		if (options.UsePoolIdentity)
 		{
-			foreach (IIsConfigSite site in options.yl)
+			foreach (IIsConfigSite site in options.WebSites)
 			{
 				for (int locationIndex = 0; locationIndex < site.Locations.Count; locationIndex++)
 				{
@@ -681,10 +681,10 @@ internal sealed class SiteMigrator
 				}
 			}
 		}
-		if (options.yn.Count > 0)
+		if (options.Pools.Count > 0)
 		{
-			List<MigrateUserItem> poolUsers = MainLib.GetUsersFromPools(options.yn);
-			foreach (string excludedPoolName in options.ys)
+			List<MigrateUserItem> poolUsers = MainLib.GetUsersFromPools(options.Pools);
+			foreach (string excludedPoolName in options.ExcludedUserNames)
 			{
 				poolUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(excludedPoolName, StringComparison.OrdinalIgnoreCase));
 			}
@@ -734,11 +734,11 @@ internal sealed class SiteMigrator
 			}
 			SetMainProgress(total);
 		}
-		if (options.yy)
+		if (options.MigrateFtp)
 		{
 			// FTP users are collected only when FTP sites are migrated (`yy`).
-			List<MigrateUserItem> ftpUsers = MainLib.GetUsersFromFTP(options.ym);
-			foreach (string ftpUserName in options.ys)
+			List<MigrateUserItem> ftpUsers = MainLib.GetUsersFromFTP(options.FtpSites);
+			foreach (string ftpUserName in options.ExcludedUserNames)
 			{
 				ftpUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(ftpUserName, StringComparison.OrdinalIgnoreCase));
 			}
@@ -788,8 +788,8 @@ internal sealed class SiteMigrator
 		}
 		// Configuration nodes carrying a user-name attribute are gathered from web and FTP sites,
 		// at site, location, application and virtual directory level. Order is not significant.
-		List<IIsConfigSite> webSites = options.yl;
-		List<IIsConfigSite> ftpSites = options.ym;
+		List<IIsConfigSite> webSites = options.WebSites;
+		List<IIsConfigSite> ftpSites = options.FtpSites;
 		ArrayList siteLists = new ArrayList();
 		siteLists.Add(webSites);
 		siteLists.Add(ftpSites);
@@ -856,8 +856,8 @@ internal sealed class SiteMigrator
 			return;
 		}
 		LogResult(ResourceStrings.ResolveString(-1686452937), ResourceStrings.ResolveString(-1686454816), ResourceStrings.ResolveString(-1686452975), ResourceStrings.ResolveString(-1686452966));
-		List<IIsConfigSite> webSites = options.yl;
-		List<IIsConfigSite> ftpSites = options.ym;
+		List<IIsConfigSite> webSites = options.WebSites;
+		List<IIsConfigSite> ftpSites = options.FtpSites;
 		ArrayList siteLists = new ArrayList();
 		siteLists.Add(webSites);
 		siteLists.Add(ftpSites);
@@ -986,12 +986,12 @@ internal sealed class SiteMigrator
 		int total = 0;
 		int progress = 0;
 		string methodName = SysAppInfo.GetMethodName();
-		if (!options.yt && !options.yy && !options.aal)
+		if (!options.MigrateWebSites && !options.MigrateFtp && !options.CreatePhysicalFolders)
 		{
 			return;
 		}
-		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.yl, 0));
-		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.ym, 6));
+		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.WebSites, 0));
+		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.FtpSites, 6));
 		total = physDirs.Count;
 		message = ResourceStrings.ResolveString(-1686453222) + total;
 		LogResult(ResourceStrings.ResolveString(-1686453165), ResourceStrings.ResolveString(-1686446480), status, message);
@@ -1041,7 +1041,7 @@ internal sealed class SiteMigrator
 		int total = 0;
 		int progress = 0;
 		string methodName = SysAppInfo.GetMethodName();
-		total = options.yn.Count;
+		total = options.Pools.Count;
 		if (total <= 0)
 		{
 			return;
@@ -1050,14 +1050,14 @@ internal sealed class SiteMigrator
 		LogResult(ResourceStrings.ResolveString(-1686452452), ResourceStrings.ResolveString(-1686446480), status, message);
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
-		foreach (IIsConfigPool pool in options.yn)
+		foreach (IIsConfigPool pool in options.Pools)
 		{
 			StateResultObject findResult = IIsMan.FindPool(pool.PoolName, form.connectInfo);
 			if (findResult.State == StateResultConst.Info)
 			{
 				message = findResult.Message;
 				status = ResourceStrings.ResolveString(-1686447156);
-				if (options.aai)
+				if (options.UpdateExistingPools)
 				{
 					message = ResourceStrings.ResolveString(-1686452376);
 					StateResultObject updateResult = IIsMan.UpdatePool(pool, form.connectInfo, pageSize);
@@ -1129,7 +1129,7 @@ internal sealed class SiteMigrator
 		bool changed = false;
 		try
 		{
-			if (options.zz || options.zi)
+			if (options.PoolCompatibility || options.UsePoolIdentity)
 			{
 				using (ServerManager serverManager = IIsMan.get_valid_server_manager(form.connectInfo))
 				{
@@ -1139,13 +1139,13 @@ internal sealed class SiteMigrator
 						return result;
 					}
 					description = ResourceStrings.ResolveString(-1686452698);
-					if (options.yw || (options.zj && options.zi) || (options.aaa && options.zz))
+					if (options.ForcePool32Bit || (options.PoolIdentity32Bit && options.UsePoolIdentity) || (options.PoolCompatibility32Bit && options.PoolCompatibility))
 					{
 						appPool.Enable32BitAppOnWin64 = true;
 						changed = true;
 						description += ResourceStrings.ResolveString(-1686452731);
 					}
-					if (options.yx || (options.zk && options.zi) || (options.aab && options.zz))
+					if (options.ForceIntegratedPipeline || (options.PoolIdentityIntegratedPipeline && options.UsePoolIdentity) || (options.PoolCompatibilityIntegratedPipeline && options.PoolCompatibility))
 					{
 						appPool.ManagedPipelineMode = ManagedPipelineMode.Integrated;
 						changed = true;
@@ -1317,8 +1317,8 @@ internal sealed class SiteMigrator
 		string methodName = SysAppInfo.GetMethodName();
 		// The progress maximum is FTP sites plus their virtual folders. For example, 2 sites with
 		// 3 and 4 folders give 9.
-		total = options.ym.Count;
-		foreach (IIsConfigSite ftpSite in options.ym)
+		total = options.FtpSites.Count;
+		foreach (IIsConfigSite ftpSite in options.FtpSites)
 		{
 			foreach (IIsSiteApplication application in ftpSite.Applications)
 			{
@@ -1336,15 +1336,15 @@ internal sealed class SiteMigrator
 		// `aag` creates or updates each FTP site. Otherwise, if `aam` names a target site, the
 		// folders of all source FTP sites go under that one site. With neither, only a not-found
 		// row is logged.
-		if (options.aag)
+		if (options.MigrateFtpSites)
 		{
 			StateResultObject createResult = CreateFtpSites();
 			string createStatus = ((createResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026));
 			LogResult(ResourceStrings.ResolveString(-1686454150), ResourceStrings.ResolveString(-1686454408), createStatus, createResult.Message);
 		}
-		else if (!string.IsNullOrEmpty(options.aam))
+		else if (!string.IsNullOrEmpty(options.TargetFtpSite))
 		{
-			StateResultObject vdirResult = MigrateFtpVirtualDirectories(true, options.aam, ResourceStrings.ResolveString(-1686467626));
+			StateResultObject vdirResult = MigrateFtpVirtualDirectories(true, options.TargetFtpSite, ResourceStrings.ResolveString(-1686467626));
 			string vdirStatus = ((vdirResult.State == StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468672) : ResourceStrings.ResolveString(-1686468026));
 			LogResult(ResourceStrings.ResolveString(-1686454196), ResourceStrings.ResolveString(-1686454408), vdirStatus, vdirResult.Message);
 		}
@@ -1406,7 +1406,7 @@ internal sealed class SiteMigrator
 		string currentSite = string.Empty;
 		try
 		{
-			foreach (IIsConfigSite ftpSite in options.ym)
+			foreach (IIsConfigSite ftpSite in options.FtpSites)
 			{
 				currentSite = ftpSite.SiteName;
 				bool ready = false;
@@ -1432,7 +1432,7 @@ internal sealed class SiteMigrator
 				else
 				{
 					LogResult(ResourceStrings.ResolveString(-1686454042), ResourceStrings.ResolveString(-1686454408), ResourceStrings.ResolveString(-1686468014), ResourceStrings.ResolveString(-1686453503) + ftpSite.SiteName);
-					if (!options.aah)
+					if (!options.UpdateExistingFtp)
 					{
 						LogResult(ResourceStrings.ResolveString(-1686454042), ResourceStrings.ResolveString(-1686454408), ResourceStrings.ResolveString(-1686468014), ResourceStrings.ResolveString(-1686453482) + ftpSite.SiteName);
 						continue;
@@ -1523,8 +1523,8 @@ internal sealed class SiteMigrator
 					return result;
 				}
 				Microsoft.Web.Administration.ConfigurationElementCollection collection = application.GetCollection();
-				// The site list is copied so the `RemoveAll` below does not change `options.ym`.
-				List<IIsConfigSite> sites = MainLib.CopyListSiteObject(options.ym);
+				// The site list is copied so the `RemoveAll` below does not change `options.FtpSites`.
+				List<IIsConfigSite> sites = MainLib.CopyListSiteObject(options.FtpSites);
 				if (!allSites)
 				{
 					sites.RemoveAll((IIsConfigSite otherSite) => !otherSite.SiteName.Equals(siteName, StringComparison.OrdinalIgnoreCase));
@@ -1557,7 +1557,7 @@ internal sealed class SiteMigrator
 								}
 								else if (!ftpSite.Tag.Equals(ResourceStrings.ResolveString(-1686454022), StringComparison.OrdinalIgnoreCase))
 								{
-									if (!options.aah)
+									if (!options.UpdateExistingFtp)
 									{
 										message = ResourceStrings.ResolveString(-1686453696) + virtualDir.Path + ResourceStrings.ResolveString(-1686453672);
 										LogResult(ResourceStrings.ResolveString(-1686453622), ResourceStrings.ResolveString(-1686454408), ResourceStrings.ResolveString(-1686468014), message);
@@ -1630,17 +1630,17 @@ internal sealed class SiteMigrator
 			}
 			// Group membership is applied only when a group is chosen and differs from the value
 			// compared against here. It applies to FTP users of types 7 and 10.
-			if (!string.IsNullOrEmpty(options.aaf) && !options.aaf.Equals(ResourceStrings.ResolveString(-1686469267), StringComparison.OrdinalIgnoreCase))
+			if (!string.IsNullOrEmpty(options.FtpUsersGroup) && !options.FtpUsersGroup.Equals(ResourceStrings.ResolveString(-1686469267), StringComparison.OrdinalIgnoreCase))
 			{
 				foreach (MigrateUserItem ftpUser in migrateUsers)
 				{
 					if (ftpUser.TypeMigr == 7 || ftpUser.TypeMigr == 10)
 					{
-						StateResultObject groupResult = MainLib.AddUserToGroup(ftpUser.Username, options.aaf, form.connectInfo);
+						StateResultObject groupResult = MainLib.AddUserToGroup(ftpUser.Username, options.FtpUsersGroup, form.connectInfo);
 						if (groupResult.State != StateResultConst.SkipThis)
 						{
 							status = ((groupResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
-							message = ResourceStrings.ResolveString(-1686450892) + ftpUser.Username + ResourceStrings.ResolveString(-1686450941) + options.aaf + ResourceStrings.ResolveString(-1686462490);
+							message = ResourceStrings.ResolveString(-1686450892) + ftpUser.Username + ResourceStrings.ResolveString(-1686450941) + options.FtpUsersGroup + ResourceStrings.ResolveString(-1686462490);
 							LogResult(ResourceStrings.ResolveString(-1686450918), ResourceStrings.ResolveString(-1686450830), status, message);
 						}
 					}
@@ -1680,7 +1680,7 @@ internal sealed class SiteMigrator
 		int total = 0;
 		int progress = 0;
 		string methodName = SysAppInfo.GetMethodName();
-		total = options.yl.Count;
+		total = options.WebSites.Count;
 		if (total > 0)
 		{
 			message = ResourceStrings.ResolveString(-1686450719) + total;
@@ -1691,7 +1691,7 @@ internal sealed class SiteMigrator
 			long siteLimit = form.targetCounter.Sites;
 			long vdirLimit = form.targetCounter.Vdirs;
 			long appLimit = form.targetCounter.Apps;
-			foreach (IIsConfigSite site in options.yl)
+			foreach (IIsConfigSite site in options.WebSites)
 			{
 				LogResult(ResourceStrings.ResolveString(-1686469646), ResourceStrings.ResolveString(-1686450739), ResourceStrings.ResolveString(-1686466858), ResourceStrings.ResolveString(-1686450727) + site.SiteName);
 				bool siteExists = IIsMan.SiteExist(site, form.connectInfo);
@@ -1699,7 +1699,7 @@ internal sealed class SiteMigrator
 				{
 					if (form.pendingMessages.Contains(ResourceStrings.ResolveString(-1686446258)))
 					{
-						form.rr(site.SiteName);
+						form.AddMessage(site.SiteName);
 						foreach (BindingHeader header in site.Headers)
 						{
 							if (string.IsNullOrEmpty(header.CertHash))
@@ -1708,19 +1708,19 @@ internal sealed class SiteMigrator
 							}
 							try
 							{
-								form.rr(ResourceStrings.ResolveString(-1686451164) + header.Protocol + ResourceStrings.ResolveString(-1686463468) + header.IP + ResourceStrings.ResolveString(-1686463468) + header.Port + ResourceStrings.ResolveString(-1686463468) + header.Header);
+								form.AddMessage(ResourceStrings.ResolveString(-1686451164) + header.Protocol + ResourceStrings.ResolveString(-1686463468) + header.IP + ResourceStrings.ResolveString(-1686463468) + header.Port + ResourceStrings.ResolveString(-1686463468) + header.Header);
 								byte[] bytes = Encoding.UTF8.GetBytes(header.CertHash);
 								string hashText = BitConverter.ToString(bytes).Replace(ResourceStrings.ResolveString(-1686451148), string.Empty);
-								form.rr(ResourceStrings.ResolveString(-1686451140) + hashText);
+								form.AddMessage(ResourceStrings.ResolveString(-1686451140) + hashText);
 							}
 							catch (Exception ex)
 							{
-								form.rr(ResourceStrings.ResolveString(-1686451181) + ex.Message);
+								form.AddMessage(ResourceStrings.ResolveString(-1686451181) + ex.Message);
 							}
-							form.rr(ResourceStrings.ResolveString(-1686466076));
+							form.AddMessage(ResourceStrings.ResolveString(-1686466076));
 						}
 					}
-					if (options.yu && siteExists)
+					if (options.UpdateExistingSites && siteExists)
 					{
 						LogResult(ResourceStrings.ResolveString(-1686469646), ResourceStrings.ResolveString(-1686451100), ResourceStrings.ResolveString(-1686452975), ResourceStrings.ResolveString(-1686450727) + site.SiteName);
 						long appCount = 0L;
@@ -1763,7 +1763,7 @@ internal sealed class SiteMigrator
 						}
 						LogChildResults(updateResult, ResourceStrings.ResolveString(-1686469646), ResourceStrings.ResolveString(-1686451034));
 					}
-					if (options.aak)
+					if (options.UpdateWebConfig)
 					{
 						// The site's web.config is updated only with `aak`. The fixed 1000 is
 						// passed where other calls pass `pageSize`.
@@ -1780,7 +1780,7 @@ internal sealed class SiteMigrator
 				SetMainProgress(progress++);
 			}
 			form.totalCounter.Sites += created;
-			if (!string.IsNullOrEmpty(options.aae) && !options.aae.Equals(ResourceStrings.ResolveString(-1686469267), StringComparison.OrdinalIgnoreCase))
+			if (!string.IsNullOrEmpty(options.SiteUsersGroup) && !options.SiteUsersGroup.Equals(ResourceStrings.ResolveString(-1686469267), StringComparison.OrdinalIgnoreCase))
 			{
 				foreach (MigrateUserItem siteUser in migrateUsers)
 				{
@@ -1789,11 +1789,11 @@ internal sealed class SiteMigrator
 					{
 						continue;
 					}
-					StateResultObject groupResult = MainLib.AddUserToGroup(siteUser.Username, options.aae, form.connectInfo);
+					StateResultObject groupResult = MainLib.AddUserToGroup(siteUser.Username, options.SiteUsersGroup, form.connectInfo);
 					if (groupResult.State != StateResultConst.SkipThis)
 					{
 						status = ((groupResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
-						message = ResourceStrings.ResolveString(-1686450892) + siteUser.Username + ResourceStrings.ResolveString(-1686450941) + options.aae + ResourceStrings.ResolveString(-1686462490);
+						message = ResourceStrings.ResolveString(-1686450892) + siteUser.Username + ResourceStrings.ResolveString(-1686450941) + options.SiteUsersGroup + ResourceStrings.ResolveString(-1686462490);
 						LogResult(ResourceStrings.ResolveString(-1686450999), ResourceStrings.ResolveString(-1686450830), status, message);
 					}
 				}
@@ -1814,18 +1814,18 @@ internal sealed class SiteMigrator
 		int total = 0;
 		int progress = 0;
 		string methodName = SysAppInfo.GetMethodName();
-		total = options.yq.Count;
+		total = options.Groups.Count;
 		message = ResourceStrings.ResolveString(-1686450399) + total;
 		LogResult(ResourceStrings.ResolveString(-1686450421), ResourceStrings.ResolveString(-1686446480), status, message);
-		LogResult(ResourceStrings.ResolveString(-1686450410), ResourceStrings.ResolveString(-1686446480), status, ResourceStrings.ResolveString(-1686450334) + options.yp.Count);
-		LogResult(ResourceStrings.ResolveString(-1686450355), ResourceStrings.ResolveString(-1686446480), status, ResourceStrings.ResolveString(-1686450338) + options.yr.Count);
+		LogResult(ResourceStrings.ResolveString(-1686450410), ResourceStrings.ResolveString(-1686446480), status, ResourceStrings.ResolveString(-1686450334) + options.Users.Count);
+		LogResult(ResourceStrings.ResolveString(-1686450355), ResourceStrings.ResolveString(-1686446480), status, ResourceStrings.ResolveString(-1686450338) + options.GroupMemberships.Count);
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
 		int createdGroups = 0;
 		int createdUsers = 0;
 		long groupLimit = form.targetCounter.WinGroups;
 		long userLimit = form.targetCounter.WinUsers;
-		foreach (GaPrincipalInfo group in options.yq)
+		foreach (GaPrincipalInfo group in options.Groups)
 		{
 			StateResultObject existResult = MainLib.GroupExist(group.Name, form.connectInfo);
 			if (existResult.State == StateResultConst.NotExist)
@@ -1852,14 +1852,14 @@ internal sealed class SiteMigrator
 		SetMainProgress(total);
 		form.totalCounter.WinGroups += createdGroups;
 		progress = 0;
-		total = options.yp.Count;
+		total = options.Users.Count;
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
-		foreach (GaPrincipalInfo account in options.yp)
+		foreach (GaPrincipalInfo account in options.Users)
 		{
 			// Users whose names are in the exclusion list `ys` are not created, but they still
 			// advance progress.
-			if (options.ys.Find((string excluded) => excluded.Equals(account.Name, StringComparison.OrdinalIgnoreCase)) == null)
+			if (options.ExcludedUserNames.Find((string excluded) => excluded.Equals(account.Name, StringComparison.OrdinalIgnoreCase)) == null)
 			{
 				StateResultObject existResult = MainLib.UserExist(account.Name, form.connectInfo);
 				if (existResult.State == StateResultConst.NotExist)
@@ -1895,11 +1895,11 @@ internal sealed class SiteMigrator
 		}
 		SetMainProgress(total);
 		form.totalCounter.WinUsers += createdUsers;
-		total = options.yr.Count;
+		total = options.GroupMemberships.Count;
 		progress = 0;
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
-		foreach (UsersInGroup membership in options.yr)
+		foreach (UsersInGroup membership in options.GroupMemberships)
 		{
 			if (MainLib.GroupExist(membership.Group, form.connectInfo).State != StateResultConst.FoundHere)
 			{
@@ -1963,7 +1963,7 @@ internal sealed class SiteMigrator
 			if (Directory.Exists(localPath))
 			{
 				List<NtfsOverIIs> entries = IIsMan.get_ntfs_info_by_iis(dirItem.Path);
-				bool fullUserRights = options.zf;
+				bool fullUserRights = options.FullRightsForFtpUsers;
 				foreach (NtfsOverIIs entry in entries)
 				{
 					if (entry.IIsActor.Equals(ResourceStrings.ResolveString(-1686470194)) || entry.WindowsActor.Equals(ResourceStrings.ResolveString(-1686470194)))
@@ -2065,11 +2065,11 @@ internal sealed class SiteMigrator
 		{
 			if (Directory.Exists(localPath))
 			{
-				if (!options.zi)
+				if (!options.UsePoolIdentity)
 				{
 					List<NtfsOverIIs> entries = IIsMan.get_ntfs_info_by_iis(dirItem.Path);
-					bool fullUserRights = options.zd;
-					bool grantWrite = options.ze;
+					bool fullUserRights = options.FullRightsForSiteUsers;
+					bool grantWrite = options.ModifyForExtraAccount;
 					foreach (NtfsOverIIs entry in entries)
 					{
 						if (entry.IIsActor.Equals(ResourceStrings.ResolveString(-1686470194)) || entry.WindowsActor.Equals(ResourceStrings.ResolveString(-1686470194)) || string.IsNullOrEmpty(entry.WindowsActor))
@@ -2176,7 +2176,7 @@ internal sealed class SiteMigrator
 				foreach (NtfsOverIIs entry in entries)
 				{
 					rights = (entry.WindowsRead ? FileSystemRights.Read : 0);
-					if (options.zg)
+					if (options.ModifyForPoolIdentities)
 					{
 						rights |= FileSystemRights.Modify;
 					}
@@ -2196,7 +2196,7 @@ internal sealed class SiteMigrator
 							{
 								NtfsLib.LocalAddDirectorySecurity(dirItem.Path, ResourceStrings.ResolveString(-1686452159) + entry.Pool, inherit, rights);
 							}
-							summary = summary + ResourceStrings.ResolveString(-1686452142) + entry.Pool + ResourceStrings.ResolveString(-1686452059) + (options.zg ? ResourceStrings.ResolveString(-1686450548) : string.Empty) + ResourceStrings.ResolveString(-1686450536);
+							summary = summary + ResourceStrings.ResolveString(-1686452142) + entry.Pool + ResourceStrings.ResolveString(-1686452059) + (options.ModifyForPoolIdentities ? ResourceStrings.ResolveString(-1686450548) : string.Empty) + ResourceStrings.ResolveString(-1686450536);
 							result.State = StateResultConst.Success;
 						}
 					}
@@ -2235,7 +2235,7 @@ internal sealed class SiteMigrator
 		int total = 0;
 		int progress = 0;
 		string methodName = SysAppInfo.GetMethodName();
-		IIsMan.iis_meta_ntfs_paths = IIsMan.get_all_ntfs_from_iis(options.yl, form.connectInfo);
+		IIsMan.iis_meta_ntfs_paths = IIsMan.get_all_ntfs_from_iis(options.WebSites, form.connectInfo);
 		LogResult(ResourceStrings.ResolveString(-1686452017), ResourceStrings.ResolveString(-1686446480), status, ResourceStrings.ResolveString(-1686452008) + IIsMan.iis_meta_ntfs_paths.Count);
 		total = physDirs.Count;
 		message = ResourceStrings.ResolveString(-1686451455) + total;
@@ -2249,7 +2249,7 @@ internal sealed class SiteMigrator
 			serverManager.GetApplicationHostConfiguration();
 			foreach (MigratePhysDirItem dirItem in physDirs)
 			{
-				if (options.yy)
+				if (options.MigrateFtp)
 				{
 					StateResultObject ftpResult = ApplyFtpPermissions(dirItem);
 					status = ((ftpResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
@@ -2259,9 +2259,9 @@ internal sealed class SiteMigrator
 					}
 					LogChildResults(ftpResult, ResourceStrings.ResolveString(-1686451345), ResourceStrings.ResolveString(-1686452398));
 				}
-				if (!options.zi)
+				if (!options.UsePoolIdentity)
 				{
-					if (options.yt)
+					if (options.MigrateWebSites)
 					{
 						StateResultObject siteResult = ApplySitePermissions(dirItem);
 						status = ((siteResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
@@ -2401,6 +2401,6 @@ internal sealed class SiteMigrator
 		}
 		// The form is notified only after the flag is set, so anything it checks through
 		// `IsRunning` already sees the run as finished.
-		form.sl();
+		form.MigrationFinished();
 	}
 }
