@@ -46,7 +46,7 @@ namespace iemtlib
                 }
                 continue;
             }
-            IIsConfigNodeData none = null;
+            IIsConfigNodeData destNode = null;
             bool notSync = false;
             string msg = "Destination: not equal attrs.";
             string msg2 = "";
@@ -66,7 +66,7 @@ namespace iemtlib
                 });
                 if (fi != null) /* Node found */
                 {
-                    none = fi;
+                    destNode = fi;
                     // Index 0 is the key attribute matched above, so comparison starts at 1.
                     // Source attributes with no same-named attribute on the destination node are
                     // not reported.
@@ -146,7 +146,7 @@ namespace iemtlib
             {
                 CmpIisItem i = new CmpIisItem(StateResultConst.CompareFailed, "cmp-cfg-item");
                 i.OldNode = o;
-                i.NewNode = none;
+                i.NewNode = destNode;
                 i.Info = msg;
                 i.FilePath = extract_filepath_from_attrs(o.Attributes);
                 i.DiffTxt = msg2;

@@ -452,8 +452,7 @@ namespace iemtlib
         public static string get_remote_iis_config_string(ConnectToUserInfo ctui)
         {
             string result = "";
-            string cfg_str = "\\\\" + ctui.Srv + "\\c$\\windows\\system32\\inetsrv\\config\\applicationHost.config";
-            result = cfg_str;
+            result = "\\\\" + ctui.Srv + "\\c$\\windows\\system32\\inetsrv\\config\\applicationHost.config";
             return result;
         }
 
@@ -752,7 +751,6 @@ namespace iemtlib
                 return sro;
             }
             string explname = "";
-            string ls_loc_name = "";
             try
             {
                 WMI wmi_serv = new WMI(ctui.Srv, ctui.Usr, ctui.Pwd);
@@ -768,8 +766,7 @@ namespace iemtlib
                 StateResultObject _sro = null;
                 foreach (IIsConfigNodeData id in l_data)
                 {
-                    ls_loc_name = loc_name;
-                    explname = wmi_get_manage_path(ls_loc_name, id.IisSchemaPath);
+                    explname = wmi_get_manage_path(loc_name, id.IisSchemaPath);
                     _sro = wmi_serv.SetAttrByLocation(explname, id);
                     sro.ChildSRO.Add(_sro);
                 }
@@ -812,11 +809,11 @@ namespace iemtlib
             {
                 foreach (IIsConfigNodeData c_data in data)
                 {
-                    IIsConfigAttribute all_attr = MainLib.GetAttrFromNode("password", c_data);
+                    IIsConfigAttribute pass_attr = MainLib.GetAttrFromNode("password", c_data);
                     // Nodes holding a password are skipped for remote targets;
                     // create_remote_meta_info_location_passwords sets those values over WMI
                     // instead.
-                    if (all_attr != null && ctui.IsRemote)
+                    if (pass_attr != null && ctui.IsRemote)
                     {
                         continue;
                     }
@@ -1329,14 +1326,14 @@ namespace iemtlib
                             // UsePoolFromApplicationDefaults is set and otherwise the site pool.
                             // Other applications use their own pool. Any empty result falls back
                             // to the defaults pool.
-                            string vpath = app.Path.Equals("/") ?
+                            string pool_name = app.Path.Equals("/") ?
                                 site.UsePoolFromApplicationDefaults ? site.PoolFromApplicationDefaults : site.Pool :
                                 app.Pool;
-                            if (string.IsNullOrEmpty(vpath))
+                            if (string.IsNullOrEmpty(pool_name))
                             {
-                                vpath = site.PoolFromApplicationDefaults;
+                                pool_name = site.PoolFromApplicationDefaults;
                             }
-                            ce_app["applicationPool"] = vpath;
+                            ce_app["applicationPool"] = pool_name;
                             ConfigurationElementCollection coll_ce = ce_app.GetCollection();
                             ConfigurationElement ce_vd = coll_ce.CreateElement("virtualDirectory");
                             // Every application gets a root virtual directory at "/" from its own
@@ -1377,7 +1374,7 @@ namespace iemtlib
             return sro;
         }
 
-        public static StateResultObject UpdateSite(IIsConfigSite site, ConnectToUserInfo ctui, out long cs, out long cv,
+        public static StateResultObject UpdateSite(IIsConfigSite site, ConnectToUserInfo ctui, out long countApps, out long countVDirs,
             long InfoCountApps = 0L, long InfoCountVDir = 0L, int timeout = 1000)
         {
             StateResultObject sro = new StateResultObject(StateResultConst.ST_INFO, "");
@@ -1388,7 +1385,7 @@ namespace iemtlib
             int cntVDir = 0;
             // The application and virtual directory loops are capped at the reported counts plus
             // two. Items beyond the cap are skipped silently, and the counts actually processed
-            // are returned through cs and cv.
+            // are returned through countApps and countVDirs.
             long maxCountApp = InfoCountApps + 2;
             long maxCountVDir = InfoCountVDir + 2;
             string pop_php = "";
@@ -1649,8 +1646,8 @@ namespace iemtlib
             }
             // The out counters are assigned after the try/catch, so callers get partial counts
             // even when an exception stops processing.
-            cs = cntApp;
-            cv = cntVDir;
+            countApps = cntApp;
+            countVDirs = cntVDir;
             return sro;
         }
 
@@ -1855,10 +1852,10 @@ namespace iemtlib
                         // Text between "[enc:" and ":enc]" is cut from the message so encrypted
                         // values are not logged; the closing marker itself stays. This only
                         // happens when "[enc:" is found after position 0.
-                        int _i = attr_result.IndexOf("[enc:");
-                        if (_i > 0) {
-                            int _e = attr_result.IndexOf(":enc]");
-                            attr_result = attr_result.Remove(_i, _e - _i);
+                        int enc_start = attr_result.IndexOf("[enc:");
+                        if (enc_start > 0) {
+                            int enc_end = attr_result.IndexOf(":enc]");
+                            attr_result = attr_result.Remove(enc_start, enc_end - enc_start);
                         }
                         sro_main.State = StateResultConst.S;
                         sro_main.Message = attr_result;
@@ -1886,8 +1883,7 @@ namespace iemtlib
         {
             bool res = false;
             int cnt_add = 0;
-            List<string> verbs = split_xml_path(xp);
-            foreach (string s in verbs)
+            foreach (string s in split_xml_path(xp))
             {
                 if (ARR_IIS_ADDING.Contains(s)) cnt_add++;
             }
@@ -1902,10 +1898,10 @@ namespace iemtlib
         static bool is_verb_with_nested_element(string xp)
         {
             bool res = false;
-            string[] wrr = split_xml_path(xp).ToArray();
-            if (wrr.Length >= 2) {
-                string verb = wrr[wrr.Length - 2];
-                string elem = wrr[wrr.Length - 1];
+            string[] items = split_xml_path(xp).ToArray();
+            if (items.Length >= 2) {
+                string verb = items[items.Length - 2];
+                string elem = items[items.Length - 1];
                 res = ARR_IIS_ADDING.Contains(verb) && !ARR_IIS_ADDING.Contains(elem);
             }
             return res;
@@ -2090,7 +2086,7 @@ namespace iemtlib
             sro_main.Message = "none";
             string attr_vals = "Info: " + data.IisSchemaPath + ", a: " + data.DebugAttributesToString();
             bool isUpdated = false;
-            bool applyXtraCESTET = false;
+            bool editInPlace = false;
             try
             {
                 string xpath = data.IisSchemaPath;
@@ -2160,7 +2156,7 @@ namespace iemtlib
                                                         // A middle element directly before a verb only
                                                         // resets the collection, so the next verb fetches a
                                                         // new one by name. A final element is entered as a
-                                                        // child, and applyXtraCESTET marks it for in-place
+                                                        // child, and editInPlace marks it for in-place
                                                         // editing.
                                                         int idx_chk = idx + 1 > l_change_xpath_items.Count - 1 ? 0 : idx + 1;
                                                         if (idx_chk != 0)
@@ -2174,7 +2170,7 @@ namespace iemtlib
                                                         else
                                                         {
                                                             change_ce = change_ce.GetChildElement(s);
-                                                            applyXtraCESTET = true;
+                                                            editInPlace = true;
                                                         }
                                                     }
                                                 }
@@ -2186,7 +2182,7 @@ namespace iemtlib
                                             }
                                             if (change_ce_coll != null && change_ce != null && !item_exist_in_collection(change_ce_coll, change_ce))
                                             {
-                                                if (!applyXtraCESTET)
+                                                if (!editInPlace)
                                                 {
                                                     change_ce_coll.Add(change_ce);
                                                 }
@@ -2513,9 +2509,9 @@ namespace iemtlib
                             {
                                 // The location is site + application path + vdir path; the root
                                 // vdir of the root application uses the bare site name.
-                                string tmp = s.Name + app.Path.TrimEnd('/') + vdir.Path.TrimEnd('/');
+                                string vd_path_composed = s.Name + app.Path.TrimEnd('/') + vdir.Path.TrimEnd('/');
                                 string tmp_phys_path = vdir.PhysicalPath;
-                                ConfigurationSection section = cfg.GetSection("system.webServer/security/authentication/anonymousAuthentication", tmp);
+                                ConfigurationSection section = cfg.GetSection("system.webServer/security/authentication/anonymousAuthentication", vd_path_composed);
                                 if (section != null)
                                 {
                                     string login = (section.Attributes["userName"].Value != null) ? section.Attributes["userName"].Value.ToString() : "";

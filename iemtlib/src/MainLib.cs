@@ -356,10 +356,9 @@ namespace iemtlib
                         {
                             if (query != null)
                             {
-                                PrincipalSearchResult<Principal> r1 = query.FindAll();
-                                foreach (Principal me in r1)
+                                foreach (Principal group in query.FindAll())
                                 {
-                                    ret.Add(me.Name);
+                                    ret.Add(group.Name);
                                 }
                             }
                         }
@@ -626,18 +625,18 @@ namespace iemtlib
                                 // The value is tab-separated decimal bytes; an empty string splits
                                 // into one empty item and is skipped. Each number must be 0 to 255
                                 // or Convert.ToByte throws.
-                                string[] w1 = ga_user.PermittedLogonTimes.Split('\t');
+                                string[] logonTimes = ga_user.PermittedLogonTimes.Split('\t');
 
-                                if (w1.Length > 0 && w1[0] != "")
+                                if (logonTimes.Length > 0 && logonTimes[0] != "")
                                 {
-                                    byte[] bw1 = new byte[w1.Length];
+                                    byte[] logonBytes = new byte[logonTimes.Length];
 
-                                    for (int i = 0; i < w1.Length; i++)
+                                    for (int i = 0; i < logonTimes.Length; i++)
                                     {
-                                        bw1[i] = Convert.ToByte(w1[i]);
+                                        logonBytes[i] = Convert.ToByte(logonTimes[i]);
                                     }
 
-                                    u.PermittedLogonTimes = bw1;
+                                    u.PermittedLogonTimes = logonBytes;
                                     ret.ChildSRO.Add(new StateResultObject(StateResultConst.SRC_SUCCESS, "PermittedLogonTimes: " + ga_user.PermittedLogonTimes, null, "user-prop"));
 
                                 }
@@ -645,13 +644,13 @@ namespace iemtlib
                             if (IsValidPrincipalProperties(de, "PermittedWorkstations"))
                             {
                                 // Теперь необходимо записать пользователю все адреса, где он может регистрироваться
-                                string[] w1 = ga_user.PermittedWorkstations.Split('\t');
+                                string[] workstations = ga_user.PermittedWorkstations.Split('\t');
 
-                                if (w1.Length > 0 && w1[0] != "")
+                                if (workstations.Length > 0 && workstations[0] != "")
                                 {
-                                    foreach (string l1 in w1)
+                                    foreach (string workstation in workstations)
                                     {
-                                        u.PermittedWorkstations.Add(l1.Trim());
+                                        u.PermittedWorkstations.Add(workstation.Trim());
                                         // A result line is added per workstation, each showing the
                                         // whole tab-separated list.
                                         ret.ChildSRO.Add(new StateResultObject(StateResultConst.SRC_SUCCESS, "PermittedWorkstations: " + ga_user.PermittedWorkstations, null, "user-prop"));
@@ -805,23 +804,23 @@ namespace iemtlib
         {
             string ret = "";
 
-            // A match at position 0 is treated as not found, since the test below needs p2 > 0;
+            // A match at position 0 is treated as not found, since the test below needs pos > 0;
             // the WMI paths checked here always begin with the class name, so this is not hit
             // there. data must not be null.
-            var p2 = data.IndexOf(name, StringComparison.OrdinalIgnoreCase);
+            var pos = data.IndexOf(name, StringComparison.OrdinalIgnoreCase);
 
-            if (p2 > 0)
+            if (pos > 0)
             {
 
                 // Finds the first separator after the name, then keeps everything to the end of
                 // the string and strips backslashes and quotes. Example: in a path ending
                 // Domain="SRV",Name="iusr" the result is iusr. A string with only one name=value
                 // pair before Name would yield that earlier value onward.
-                p2 = data.IndexOf(separator, p2);
+                pos = data.IndexOf(separator, pos);
 
-                if (p2 > 0)
+                if (pos > 0)
                 {
-                    ret = data.Substring(p2 + 1);
+                    ret = data.Substring(pos + 1);
                     ret = ret.Replace(@"\", "");
                     ret = ret.Replace("\"", "");
                 }
@@ -852,14 +851,11 @@ namespace iemtlib
                 {
                     // All group memberships on the host are fetched and filtered in memory, which
                     // can be slow on hosts with many groups.
-                    var qu1 = "SELECT GroupComponent,PartComponent FROM Win32_GroupUser";
-                    sr1 = wm.GetCollection(qu1);
+                    sr1 = wm.GetCollection("SELECT GroupComponent,PartComponent FROM Win32_GroupUser");
 
                     if (sr1.State != StateResultConst.SRC_ERROR_EXEC)
                     {
-                        var l1 = (ManagementObjectCollection)sr1.Result;
-
-                        foreach (ManagementObject mo in l1)
+                        foreach (ManagementObject mo in (ManagementObjectCollection)sr1.Result)
                         {
                             if (mo["PartComponent"] != null && mo["GroupComponent"] != null)
                             {
@@ -1121,19 +1117,19 @@ namespace iemtlib
 
             foreach (IIsConfigPool pl in pools)
             {
-                var l1 = GetAttrsBySchemaPath("processModel", "userName", pl.ConfigData);
+                var userNames = GetAttrsBySchemaPath("processModel", "userName", pl.ConfigData);
 
-                if (l1.Count > 0)
+                if (userNames.Count > 0)
                 {
-                    foreach (IIsConfigAttribute l2 in l1)
+                    foreach (IIsConfigAttribute userName in userNames)
                     {
                         // Empty userName values are skipped, since a pool without one runs under
                         // its built-in identity.
-                        if (!string.IsNullOrEmpty(l2.Value))
+                        if (!string.IsNullOrEmpty(userName.Value))
                         {
                             MigrateUserItem mu = new MigrateUserItem();
-                            mu.Username = l2.Value;
-                            mu.TypeMigr = 6; // application pool user
+                            mu.Username = userName.Value;
+                            mu.TypeMigr = MigrationUserType.POOL; // application pool user
 
                             ret.Add(mu);
                         }
@@ -1366,7 +1362,7 @@ namespace iemtlib
         {
             // Only attributes, type and schema path are carried over; any other IIsConfigNodeData
             // state set by the constructor argument is not copied from the source.
-            return new IIsConfigNodeData(1)
+            return new IIsConfigNodeData(IIsConfigNodeData.NODE_CFG_LOCAL)
             {
                 Attributes = CopyListConfigAttributeObject(s.Attributes),
                 ConfigType = s.ConfigType,
@@ -1419,20 +1415,20 @@ namespace iemtlib
             {
                 foreach (IIsSiteApplication app in f.Applications)
                 {
-                    foreach (var vt1 in app.VirtualDir)
+                    foreach (var vdir in app.VirtualDir)
                     {
-                        // Логин пользователя FTP соответствует имени vt1.Name
+                        // Логин пользователя FTP соответствует имени vdir.Name
                         MigrateUserItem mu = new MigrateUserItem();
                         // The virtual directory's name is taken as an FTP login, then any userName
                         // in its configuration is added as a further account.
-                        mu.Username = vt1.Name;
-                        mu.TypeMigr = 7; // FTP user
+                        mu.Username = vdir.Name;
+                        mu.TypeMigr = MigrationUserType.FTP; // FTP user
 
                         ret.Add(mu);
 
                         // Можно получить имя пользователя в Авторизации по userName
 
-                        var la = GetAttrsBySchemaPath("virtualDirectory", "userName", vt1.ConfigData);
+                        var la = GetAttrsBySchemaPath("virtualDirectory", "userName", vdir.ConfigData);
 
                         if (la.Count > 0)
                         {
@@ -1442,7 +1438,7 @@ namespace iemtlib
                                 {
                                     MigrateUserItem mu1 = new MigrateUserItem();
                                     mu1.Username = l.Value;
-                                    mu1.TypeMigr = 10; // anonymous FTP user
+                                    mu1.TypeMigr = MigrationUserType.FTP_CONNECT_AS; // anonymous FTP user
 
                                     ret.Add(mu1);
                                 }
@@ -1513,9 +1509,7 @@ namespace iemtlib
 
                 foreach (string locKey in s.Locations.Keys)
                 {
-                    var lis1 = GetAttrsBySchemaPath("security/authentication/", "password", s.Locations[locKey]);
-
-                    ret1.AddRange(lis1);
+                    ret1.AddRange(GetAttrsBySchemaPath("security/authentication/", "password", s.Locations[locKey]));
                 }
 
                 // эта конструкция для разных версий IIS
@@ -1524,9 +1518,7 @@ namespace iemtlib
                     // locations
                     foreach (string locKeyApp in sa.Locations.Keys)
                     {
-                        var lis1 = GetAttrsBySchemaPath("security/authentication/", "password", sa.Locations[locKeyApp]);
-
-                        ret1.AddRange(lis1);
+                        ret1.AddRange(GetAttrsBySchemaPath("security/authentication/", "password", sa.Locations[locKeyApp]));
                     }
 
                     foreach (IIsSiteVirtualDirectory vdir in sa.VirtualDir)
@@ -1534,20 +1526,18 @@ namespace iemtlib
                         // locations
                         foreach (string loc_vir_dir in vdir.Locations.Keys)
                         {
-                            var y2 = GetAttrsBySchemaPath("security/authentication/", "password", vdir.Locations[loc_vir_dir]);
-
-                            ret1.AddRange(y2);
+                            ret1.AddRange(GetAttrsBySchemaPath("security/authentication/", "password", vdir.Locations[loc_vir_dir]));
                         }
 
                         foreach (IIsConfigNodeData nd in vdir.ConfigData)
                         {
                             // Only the first attribute named password in each node is taken; the
                             // location lists above may give several per node.
-                            var ia1 = nd.Attributes.Find(fa => fa.Name.Equals("password", StringComparison.OrdinalIgnoreCase));
+                            var pwdAttr = nd.Attributes.Find(fa => fa.Name.Equals("password", StringComparison.OrdinalIgnoreCase));
 
-                            if (ia1 != null)
+                            if (pwdAttr != null)
                             {
-                                ret1.Add(ia1);
+                                ret1.Add(pwdAttr);
                             }
                         }
                     }
@@ -1568,14 +1558,12 @@ namespace iemtlib
 
             foreach (IIsConfigSite s in sites)
             {
-                List<IIsConfigAttribute> l1 = new List<IIsConfigAttribute>();
+                List<IIsConfigAttribute> siteUserAttrs = new List<IIsConfigAttribute>();
 
                 // locations
                 foreach (string locKey in s.Locations.Keys)
                 {
-                    var lis1 = GetAttrsBySchemaPath("security/authentication/", "userName", s.Locations[locKey]);
-
-                    l1.AddRange(lis1);
+                    siteUserAttrs.AddRange(GetAttrsBySchemaPath("security/authentication/", "userName", s.Locations[locKey]));
                 }
 
                 // эта конструкция для разных версий IIS
@@ -1584,9 +1572,7 @@ namespace iemtlib
                     // locations
                     foreach (string locKeyApp in sa.Locations.Keys)
                     {
-                        var lis1 = GetAttrsBySchemaPath("security/authentication/", "userName", sa.Locations[locKeyApp]);
-
-                        l1.AddRange(lis1);
+                        siteUserAttrs.AddRange(GetAttrsBySchemaPath("security/authentication/", "userName", sa.Locations[locKeyApp]));
                     }
 
                     foreach (IIsSiteVirtualDirectory vdir in sa.VirtualDir)
@@ -1594,20 +1580,18 @@ namespace iemtlib
                         // locations
                         foreach (string loc_vir_dir in vdir.Locations.Keys)
                         {
-                            var y2 = GetAttrsBySchemaPath("security/authentication/", "userName", vdir.Locations[loc_vir_dir]);
-
-                            l1.AddRange(y2);
+                            siteUserAttrs.AddRange(GetAttrsBySchemaPath("security/authentication/", "userName", vdir.Locations[loc_vir_dir]));
                         }
 
                         foreach (IIsConfigNodeData nd in vdir.ConfigData)
                         {
-                            var ia1 = nd.Attributes.Find(fa => fa.Name.Equals("userName", StringComparison.OrdinalIgnoreCase));
+                            var userAttr = nd.Attributes.Find(fa => fa.Name.Equals("userName", StringComparison.OrdinalIgnoreCase));
 
-                            if (ia1 != null)
+                            if (userAttr != null)
                             {
                                 var mu = new MigrateUserItem();
-                                mu.Username = ia1.Value;
-                                mu.TypeMigr = 4; // application user
+                                mu.Username = userAttr.Value;
+                                mu.TypeMigr = MigrationUserType.VDIR; // virtual directory user
                                 ret.Add(mu);
                             }
                         }
@@ -1617,11 +1601,11 @@ namespace iemtlib
                 // Site-level names are appended after the virtual directory ones, so when a name
                 // appears in both, deduplication keeps type 4 and drops type 0. Unlike the pool
                 // and FTP collectors, empty values are not skipped here.
-                foreach (var u1 in l1)
+                foreach (var siteUserAttr in siteUserAttrs)
                 {
                     var mu = new MigrateUserItem();
-                    mu.Username = u1.Value;
-                    mu.TypeMigr = 0; // site user
+                    mu.Username = siteUserAttr.Value;
+                    mu.TypeMigr = MigrationUserType.SITE; // site user
                     ret.Add(mu);
                 }
             }
@@ -1675,15 +1659,15 @@ namespace iemtlib
         public static List<IIsConfigAttribute> GetAttrsFromNodes(string attr, List<IIsConfigNodeData> nodes)
         {
             List<IIsConfigAttribute> ret = new List<IIsConfigAttribute>();
-            IIsConfigAttribute ret1 = null;
+            IIsConfigAttribute found = null;
 
             foreach (var n in nodes)
             {
-               ret1= n.Attributes.Find(x => x.Name.Equals(attr, StringComparison.OrdinalIgnoreCase));
+               found= n.Attributes.Find(x => x.Name.Equals(attr, StringComparison.OrdinalIgnoreCase));
 
-               if (ret1 !=null)
+               if (found !=null)
                {
-                   ret.Add(ret1);
+                   ret.Add(found);
                }
             }
 
@@ -1742,21 +1726,21 @@ namespace iemtlib
             List<MigratePhysDirItem> ret = new List<MigratePhysDirItem>();
 
 
-            int t1 = 0;
-            int t2 = 0;
+            int appType = 0;
+            int vdirType = 0;
 
             // Only 0 (web sites: applications as 0, virtual directories as 3) and 6 (FTP: servers
             // as 6, logins as 7) are mapped; any other type_path leaves both codes at 0.
             switch (type_path)
             {
-                case 0:
-                    t1 = 0;
-                    t2 = 3;
+                case MigratePhysDirType.SITE:
+                    appType = MigratePhysDirType.SITE;
+                    vdirType = MigratePhysDirType.VDIR;
                     break;
 
-                case 6:
-                    t1 = 6;
-                    t2 = 7;
+                case MigratePhysDirType.FTP_SERVER:
+                    appType = MigratePhysDirType.FTP_SERVER;
+                    vdirType = MigratePhysDirType.FTP_USER;
                     break;
             }
 
@@ -1769,14 +1753,14 @@ namespace iemtlib
                     // are expanded against this machine's environment, not the server the
                     // configuration came from.
                     mph1.Path = Environment.ExpandEnvironmentVariables(app.PhysicalPath);
-                    mph1.TypeMigr = t1;
+                    mph1.TypeMigr = appType;
                     ret.Add(mph1);
 
                     foreach (IIsSiteVirtualDirectory vd in app.VirtualDir)
                     {
                         MigratePhysDirItem mph2 = new MigratePhysDirItem();
                         mph2.Path = Environment.ExpandEnvironmentVariables(vd.PhysicalPath);
-                        mph2.TypeMigr = t2;
+                        mph2.TypeMigr = vdirType;
                         ret.Add(mph2);
                     }
                 }
@@ -1862,16 +1846,16 @@ namespace iemtlib
             {
                 // These codes share the TypeMigr numbering used for MigratePhysDirItem; any value
                 // not listed maps to "none".
-                case -1: ret = "Unknown"; break;
-                case 0: ret = "WebSite"; break;
-                case 1: ret = "Directory"; break;
-                case 2: ret = "File"; break;
-                case 3: ret = "Virtual diretory"; break;
-                case 4: ret = "Application"; break;
-                case 5: ret = "Pool"; break;
-                case 6: ret = "FTP server"; break;
-                case 7: ret = "FTP login"; break;
-                case 8: ret = "ActiveDirectory"; break;
+                case MigratePhysDirType.UNKNOWN: ret = "Unknown"; break;
+                case MigratePhysDirType.SITE: ret = "WebSite"; break;
+                case MigratePhysDirType.DIR: ret = "Directory"; break;
+                case MigratePhysDirType.FILE: ret = "File"; break;
+                case MigratePhysDirType.VDIR: ret = "Virtual diretory"; break;
+                case MigratePhysDirType.APP: ret = "Application"; break;
+                case MigratePhysDirType.POOL: ret = "Pool"; break;
+                case MigratePhysDirType.FTP_SERVER: ret = "FTP server"; break;
+                case MigratePhysDirType.FTP_USER: ret = "FTP login"; break;
+                case MigratePhysDirType.AD: ret = "ActiveDirectory"; break;
             }
 
             return ret;
@@ -1889,11 +1873,11 @@ namespace iemtlib
             // Cut happens only when the bracket is after the first character; a name starting with
             // '[' or '<', or containing neither, is returned unchanged. Example: "Default Web Site
             // [1]" becomes "Default Web Site".
-            int a1 = n.IndexOfAny(new char[] { '[', '<' });
+            int bracketPos = n.IndexOfAny(new char[] { '[', '<' });
 
-            if (a1 > 0)
+            if (bracketPos > 0)
             {
-                ret = n.Substring(0, a1).Trim();
+                ret = n.Substring(0, bracketPos).Trim();
             }
 
             return ret;
@@ -1939,9 +1923,9 @@ namespace iemtlib
             {
                 // With an empty path this combines to a relative "config\machine.config", which
                 // normally does not exist, so the fallback below takes over.
-                string rt1 = Path.Combine(path, @"config\machine.config");
+                string machineConfig = Path.Combine(path, @"config\machine.config");
 
-                ret = System.IO.File.Exists(rt1) ? rt1 : "";
+                ret = System.IO.File.Exists(machineConfig) ? machineConfig : "";
 
                 if (string.IsNullOrEmpty(ret))
                 {
@@ -1983,13 +1967,12 @@ namespace iemtlib
 
             for (int i = 0; i < lcs.Count; i++)
             {
-                XmlNode x1 = lcs[i];
-                string a1 = x1.Attributes["name"].Value;
-                ret.Add(a1);
+                XmlNode section = lcs[i];
+                ret.Add(section.Attributes["name"].Value);
 
                 // Recurses so nested section groups are listed as "group/section" paths after
                 // their parent's own name; the returned node is discarded, only the list matters.
-                x1 = get_child_node_xml(x1, ret);
+                section = get_child_node_xml(section, ret);
             }
 
             return ret;
