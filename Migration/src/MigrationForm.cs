@@ -360,7 +360,7 @@ public sealed partial class MigrationForm : Form
     /// Starts with no admin flags set.
     /// </summary>
     public int adminFlags = UserExclude.FLAG_ADMIN_NONE;
-    public string defaultDomain = string.Empty;
+    public string adminPassword = string.Empty;
     private int exportFileNumber = 4578;
     private string originActiveDS = string.Empty;
     private string originRootDSE = string.Empty;

@@ -137,8 +137,7 @@ internal sealed class SiteMigrator
 		if (control.InvokeRequired)
 		{
 			ControlUpdateDelegate update = UpdateControl;
-			object[] args = new object[2] { control, values };
-			control.Invoke(update, args);
+			control.Invoke(update, new object[2] { control, values });
 			return;
 		}
 		// A progress bar takes slot 0 as `Value` and slot 1 as `Maximum`. Any other control takes
@@ -179,14 +178,10 @@ internal sealed class SiteMigrator
 		if (form.resultGrid.InvokeRequired)
 		{
 			ResultLogDelegate addRow = AddResultRow;
-			DataGridView grid = form.resultGrid;
-			object[] args = new object[5] { time, section, action, status, message };
-			grid.Invoke(addRow, args);
+			form.resultGrid.Invoke(addRow, new object[5] { time, section, action, status, message });
 			return;
 		}
-		DataGridViewRowCollection rows = form.resultGrid.Rows;
-		object[] cells = new object[5] { time, section, action, status, message };
-		rows.Add(cells);
+		form.resultGrid.Rows.Add(new object[5] { time, section, action, status, message });
 	}
 
 	private void SetSubProgress(int value)
@@ -222,8 +217,8 @@ internal sealed class SiteMigrator
 	}
 
 	/// <summary>
-	/// This does nothing unless certificates were selected (`zb`). Root certificates are installed
-	/// only when `zc` is set. Other certificates are always attempted until the `SSLCerts` limit of
+	/// This does nothing unless certificates were selected (`MigrateCertificates`). Root certificates are installed
+	/// only when `InstallRootCertificates` is set. Other certificates are always attempted until the `SSLCerts` limit of
 	/// successful adds is reached.
 	/// </summary>
 	private void MigrateCertificates()
@@ -236,7 +231,7 @@ internal sealed class SiteMigrator
 		int rootCount = options.CertificateFiles.Count((CertItemFile certFile) => certFile.IsRoot);
 		int nonRootCount = options.CertificateFiles.Count - rootCount;
 		// The progress maximum counts only certificates that will be attempted. For example, with
-		// 5 files of which 2 are roots and `zc` off, the maximum is 3.
+		// 5 files of which 2 are roots and `InstallRootCertificates` off, the maximum is 3.
 		int total = ((!options.InstallRootCertificates) ? nonRootCount : options.CertificateFiles.Count);
 		int progress = 0;
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
@@ -541,7 +536,7 @@ internal sealed class SiteMigrator
 	/// <summary>
 	/// Users are handled in three groups, each with its own progress range: site users (types 0 and
 	/// 11), pool identities (type 6) and FTP users (types 7 and 10). Each group is merged into
-	/// `migrateUsers` without duplicate names, and names in `ys` are excluded. The last loop
+	/// `migrateUsers` without duplicate names, and names in `ExcludedUserNames` are excluded. The last loop
 	/// updates passwords in the configuration nodes.
 	/// </summary>
 	private void MigrateUsers()
@@ -553,8 +548,8 @@ internal sealed class SiteMigrator
 		// The administrator policy rewrites configuration nodes before any users are collected
 		// from them.
 		ApplyAdministratorPolicy();
-		// Site users are created only when sites are migrated (`yt`) and `zi` is off. With `zi`
-		// set, the block at 566 marks anonymous access without a named user instead.
+		// Site users are created only when sites are migrated (`MigrateWebSites`) and `UsePoolIdentity` is off. With `UsePoolIdentity`
+		// set, the UsePoolIdentity block below marks anonymous access without a named user instead.
 		if (!options.UsePoolIdentity && options.MigrateWebSites)
 		{
 			List<MigrateUserItem> siteUsers = MainLib.GetUsersFromSites(options.WebSites);
@@ -577,7 +572,7 @@ internal sealed class SiteMigrator
 			SetMainProgress(progress);
 			foreach (MigrateUserItem user in migrateUsers)
 			{
-				if (user.TypeMigr != 0 && user.TypeMigr != 11)
+				if (user.TypeMigr != MigrationUserType.SITE && user.TypeMigr != MigrationUserType.SITE_CONNECT_AS)
 				{
 					continue;
 				}
@@ -586,10 +581,10 @@ internal sealed class SiteMigrator
 					user.Password = MainLib.PasswordMake(10);
 				}
 				// Under the admin-password policy, the Administrator account takes
-				// `form.defaultDomain` as its password instead of a generated one.
+				// `form.adminPassword` as its password instead of a generated one.
 				if (form.adminFlags == UserExclude.FLAG_ADMIN_PASSWORD && user.Username.Equals(UserExclude.ADMINISTRATOR, StringComparison.OrdinalIgnoreCase))
 				{
-					user.Password = form.defaultDomain;
+					user.Password = form.adminPassword;
 				}
 				StateResultObject existResult = MainLib.UserExist(user.Username, form.connectInfo);
 				// Under the admin-password policy, Administrator always enters this branch,
@@ -684,9 +679,9 @@ internal sealed class SiteMigrator
 		if (options.Pools.Count > 0)
 		{
 			List<MigrateUserItem> poolUsers = MainLib.GetUsersFromPools(options.Pools);
-			foreach (string excludedPoolName in options.ExcludedUserNames)
+			foreach (string excludedName in options.ExcludedUserNames)
 			{
-				poolUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(excludedPoolName, StringComparison.OrdinalIgnoreCase));
+				poolUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(excludedName, StringComparison.OrdinalIgnoreCase));
 			}
 			foreach (MigrateUserItem poolUser in poolUsers)
 			{
@@ -704,7 +699,7 @@ internal sealed class SiteMigrator
 			LogResult(ResourceStrings.ResolveString(-1686447572), ResourceStrings.ResolveString(-1686446480), ResourceStrings.ResolveString(-1686468672), ResourceStrings.ResolveString(-1686447554) + total);
 			foreach (MigrateUserItem user in migrateUsers)
 			{
-				if (user.TypeMigr != 6)
+				if (user.TypeMigr != MigrationUserType.POOL)
 				{
 					continue;
 				}
@@ -714,7 +709,7 @@ internal sealed class SiteMigrator
 				}
 				if (form.adminFlags == UserExclude.FLAG_ADMIN_PASSWORD && user.Username.Equals(UserExclude.ADMINISTRATOR, StringComparison.OrdinalIgnoreCase))
 				{
-					user.Password = form.defaultDomain;
+					user.Password = form.adminPassword;
 				}
 				StateResultObject existResult = MainLib.UserExist(user.Username, form.connectInfo);
 				if (existResult.State == StateResultConst.NotExist)
@@ -736,11 +731,11 @@ internal sealed class SiteMigrator
 		}
 		if (options.MigrateFtp)
 		{
-			// FTP users are collected only when FTP sites are migrated (`yy`).
+			// FTP users are collected only when FTP sites are migrated (`MigrateFtp`).
 			List<MigrateUserItem> ftpUsers = MainLib.GetUsersFromFTP(options.FtpSites);
-			foreach (string ftpUserName in options.ExcludedUserNames)
+			foreach (string excludedName in options.ExcludedUserNames)
 			{
-				ftpUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(ftpUserName, StringComparison.OrdinalIgnoreCase));
+				ftpUsers.RemoveAll((MigrateUserItem known) => known.Username.Equals(excludedName, StringComparison.OrdinalIgnoreCase));
 			}
 			foreach (MigrateUserItem ftpUser in ftpUsers)
 			{
@@ -756,7 +751,7 @@ internal sealed class SiteMigrator
 			LogResult(ResourceStrings.ResolveString(-1686447444), ResourceStrings.ResolveString(-1686446480), ResourceStrings.ResolveString(-1686468672), ResourceStrings.ResolveString(-1686447428) + total);
 			foreach (MigrateUserItem user in migrateUsers)
 			{
-				if (user.TypeMigr != 7 && user.TypeMigr != 10)
+				if (user.TypeMigr != MigrationUserType.FTP && user.TypeMigr != MigrationUserType.FTP_CONNECT_AS)
 				{
 					continue;
 				}
@@ -766,7 +761,7 @@ internal sealed class SiteMigrator
 				}
 				if (form.adminFlags == UserExclude.FLAG_ADMIN_PASSWORD && user.Username.Equals(UserExclude.ADMINISTRATOR, StringComparison.OrdinalIgnoreCase))
 				{
-					user.Password = form.defaultDomain;
+					user.Password = form.adminPassword;
 				}
 				StateResultObject existResult = MainLib.UserExist(user.Username, form.connectInfo);
 				if (existResult.State == StateResultConst.NotExist)
@@ -906,13 +901,13 @@ internal sealed class SiteMigrator
 			}
 			if (form.adminFlags == UserExclude.FLAG_ADMIN_PASSWORD)
 			{
-				passwordAttr.Value = form.defaultDomain;
+				passwordAttr.Value = form.adminPassword;
 				changedCount++;
 			}
 			if (form.adminFlags == UserExclude.FLAG_ADMIN_IEMT)
 			{
 				userAttr.Value = ResourceStrings.ResolveString(-1686467951);
-				passwordAttr.Value = form.defaultDomain;
+				passwordAttr.Value = form.adminPassword;
 				changedCount++;
 			}
 		}
@@ -975,7 +970,7 @@ internal sealed class SiteMigrator
 	}
 
 	/// <summary>
-	/// This runs when web sites, FTP sites or `aal` are selected. Folders are gathered from web
+	/// This runs when web sites, FTP sites or `CreatePhysicalFolders` are selected. Folders are gathered from web
 	/// metadata (type 0) and FTP metadata (type 6), and only missing ones are created. `physDirs`
 	/// keeps these entries for `ApplyPermissions`.
 	/// </summary>
@@ -990,8 +985,8 @@ internal sealed class SiteMigrator
 		{
 			return;
 		}
-		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.WebSites, 0));
-		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.FtpSites, 6));
+		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.WebSites, MigratePhysDirType.SITE));
+		physDirs.AddRange(MainLib.GetPhysDirsFromMeta(options.FtpSites, MigratePhysDirType.FTP_SERVER));
 		total = physDirs.Count;
 		message = ResourceStrings.ResolveString(-1686453222) + total;
 		LogResult(ResourceStrings.ResolveString(-1686453165), ResourceStrings.ResolveString(-1686446480), status, message);
@@ -1031,7 +1026,7 @@ internal sealed class SiteMigrator
 	}
 
 	/// <summary>
-	/// A pool that already exists (`FindPool` returns Info) is changed only when `aai` is set.
+	/// A pool that already exists (`FindPool` returns Info) is changed only when `UpdateExistingPools` is set.
 	/// Otherwise it is passed over with no row in the grid.
 	/// </summary>
 	private void MigratePools()
@@ -1116,7 +1111,7 @@ internal sealed class SiteMigrator
 	}
 
 	/// <summary>
-	/// This returns SkipThis when neither `zz` nor `zi` is set, when the pool is missing, or when
+	/// This returns SkipThis when neither `PoolCompatibility` nor `UsePoolIdentity` is set, when the pool is missing, or when
 	/// no option applies. The options can only turn on 32-bit mode and the Integrated pipeline.
 	/// They never turn either off.
 	/// </summary>
@@ -1195,7 +1190,7 @@ internal sealed class SiteMigrator
 				IIsConfigAttribute userAttr = processNode.Attributes.Find((IIsConfigAttribute attribute) => attribute.Name.Equals(ResourceStrings.ResolveString(-1686470335), StringComparison.OrdinalIgnoreCase));
 				if (userAttr != null)
 				{
-					MigrateUserItem poolUser = migrateUsers.Find((MigrateUserItem known) => known.Username.Equals(userAttr.Value, StringComparison.OrdinalIgnoreCase) && (known.TypeMigr == 6 || known.TypeMigr == 9));
+					MigrateUserItem poolUser = migrateUsers.Find((MigrateUserItem known) => known.Username.Equals(userAttr.Value, StringComparison.OrdinalIgnoreCase) && (known.TypeMigr == MigrationUserType.POOL || known.TypeMigr == MigrationUserType.AD));
 					if (poolUser != null)
 					{
 						description = poolUser.Username;
@@ -1333,7 +1328,7 @@ internal sealed class SiteMigrator
 		LogResult(ResourceStrings.ResolveString(-1686454160), ResourceStrings.ResolveString(-1686446480), status, message);
 		UpdateControl(form.mainProgress, new object[2] { 0, total });
 		SetMainProgress(progress);
-		// `aag` creates or updates each FTP site. Otherwise, if `aam` names a target site, the
+		// `MigrateFtpSites` creates or updates each FTP site. Otherwise, if `TargetFtpSite` names a target site, the
 		// folders of all source FTP sites go under that one site. With neither, only a not-found
 		// row is logged.
 		if (options.MigrateFtpSites)
@@ -1410,7 +1405,7 @@ internal sealed class SiteMigrator
 			{
 				currentSite = ftpSite.SiteName;
 				bool ready = false;
-				// Info means the site already exists. An existing site is updated only when `aah`
+				// Info means the site already exists. An existing site is updated only when `UpdateExistingFtp`
 				// is set, and is otherwise skipped.
 				if (IIsMan.FindSite(ftpSite.SiteName, form.connectInfo).State != StateResultConst.Info)
 				{
@@ -1420,7 +1415,7 @@ internal sealed class SiteMigrator
 					ready = createResult.State == StateResultConst.Created;
 					// The tag marks the site as created in this run.
 					// `MigrateFtpVirtualDirectories` then updates its existing folders without
-					// checking `aah`.
+					// checking `UpdateExistingFtp`.
 					ftpSite.Tag = ResourceStrings.ResolveString(-1686454022);
 					long appCount = 0L;
 					long vdirCount = 0L;
@@ -1545,7 +1540,7 @@ internal sealed class SiteMigrator
 								bool apply = false;
 								Microsoft.Web.Administration.ConfigurationElement element = null;
 								// An existing folder is updated in place only if its site was
-								// created in this run or `aah` is set. New elements are added to
+								// created in this run or `UpdateExistingFtp` is set. New elements are added to
 								// the collection only after their settings are applied.
 								Microsoft.Web.Administration.VirtualDirectory existingDir = application.VirtualDirectories[virtualDir.Path];
 								if (existingDir == null)
@@ -1590,7 +1585,7 @@ internal sealed class SiteMigrator
 												created++;
 											}
 										}
-										((Microsoft.Web.Administration.ConfigurationElementCollectionBase<Microsoft.Web.Administration.ConfigurationElement>)collection).Add(element);
+										collection.Add(element);
 									}
 									// The source location key uses the site name as read from the
 									// source. The target key uses the name with brackets removed.
@@ -1634,7 +1629,7 @@ internal sealed class SiteMigrator
 			{
 				foreach (MigrateUserItem ftpUser in migrateUsers)
 				{
-					if (ftpUser.TypeMigr == 7 || ftpUser.TypeMigr == 10)
+					if (ftpUser.TypeMigr == MigrationUserType.FTP || ftpUser.TypeMigr == MigrationUserType.FTP_CONNECT_AS)
 					{
 						StateResultObject groupResult = MainLib.AddUserToGroup(ftpUser.Username, options.FtpUsersGroup, form.connectInfo);
 						if (groupResult.State != StateResultConst.SkipThis)
@@ -1670,7 +1665,7 @@ internal sealed class SiteMigrator
 
 	/// <summary>
 	/// Each site counts toward the `Sites` limit once it is created, or once an update of an
-	/// existing site is logged. Existing sites are updated only with `yu`. All others go through
+	/// existing site is logged. Existing sites are updated only with `UpdateExistingSites`. All others go through
 	/// create followed by update. Sites beyond the limit are logged and passed over.
 	/// </summary>
 	private void MigrateSites()
@@ -1765,7 +1760,7 @@ internal sealed class SiteMigrator
 					}
 					if (options.UpdateWebConfig)
 					{
-						// The site's web.config is updated only with `aak`. The fixed 1000 is
+						// The site's web.config is updated only with `UpdateWebConfig`. The fixed 1000 is
 						// passed where other calls pass `pageSize`.
 						StateResultObject webConfigResult = IIsMan.UpdateSiteWebConfig(site, form.connectInfo, 1000);
 						string webConfigStatus = ((webConfigResult.State != StateResultConst.Success) ? ResourceStrings.ResolveString(-1686468026) : ResourceStrings.ResolveString(-1686468672));
@@ -1785,7 +1780,7 @@ internal sealed class SiteMigrator
 				foreach (MigrateUserItem siteUser in migrateUsers)
 				{
 					// Only site users of types 0, 1 and 4 join the chosen site group.
-					if (siteUser.TypeMigr != 0 && siteUser.TypeMigr != 1 && siteUser.TypeMigr != 4)
+					if (siteUser.TypeMigr != MigrationUserType.SITE && siteUser.TypeMigr != MigrationUserType.SITEDIR && siteUser.TypeMigr != MigrationUserType.VDIR)
 					{
 						continue;
 					}
@@ -1857,7 +1852,7 @@ internal sealed class SiteMigrator
 		SetMainProgress(progress);
 		foreach (GaPrincipalInfo account in options.Users)
 		{
-			// Users whose names are in the exclusion list `ys` are not created, but they still
+			// Users whose names are in the exclusion list `ExcludedUserNames` are not created, but they still
 			// advance progress.
 			if (options.ExcludedUserNames.Find((string excluded) => excluded.Equals(account.Name, StringComparison.OrdinalIgnoreCase)) == null)
 			{
@@ -1877,7 +1872,7 @@ internal sealed class SiteMigrator
 							MigrateUserItem migrateUserItem = new MigrateUserItem();
 							// Accounts created here are added as type 8 with their source
 							// password, so `SaveUserList` includes them.
-							migrateUserItem.TypeMigr = 8;
+							migrateUserItem.TypeMigr = MigrationUserType.WINDOWS;
 							migrateUserItem.Username = account.Name;
 							migrateUserItem.Password = account.Password;
 							migrateUsers.Add(migrateUserItem);
@@ -1988,7 +1983,7 @@ internal sealed class SiteMigrator
 					}
 					try
 					{
-						// With `zf`, user entries get a fixed full set of rights that does not
+						// With `FullRightsForFtpUsers`, user entries get a fixed full set of rights that does not
 						// include change-permission or take-ownership. Otherwise, read maps to
 						// Read and write maps to Modify plus deleting children.
 						if (fullUserRights && entry.IIsIsUser)
@@ -2040,8 +2035,8 @@ internal sealed class SiteMigrator
 	}
 
 	/// <summary>
-	/// This grants rights on site paths (`TypePath` 0) and is skipped entirely when `zi` is set.
-	/// After at least one grant, a fixed extra account gets Read, plus Modify when `ze` is set. A
+	/// This grants rights on site paths (`TypePath` 0) and is skipped entirely when `UsePoolIdentity` is set.
+	/// After at least one grant, a fixed extra account gets Read, plus Modify when `ModifyForExtraAccount` is set. A
 	/// missing folder returns Notice.
 	/// </summary>
 	private StateResultObject ApplySitePermissions(MigratePhysDirItem dirItem)
@@ -2152,7 +2147,7 @@ internal sealed class SiteMigrator
 
 	/// <summary>
 	/// Each pool entry grants rights to the pool's identity, named from a fixed prefix plus the
-	/// pool name, on site paths. With `zg`, Modify is always added.
+	/// pool name, on site paths. With `ModifyForPoolIdentities`, Modify is always added.
 	/// </summary>
 	private StateResultObject ApplyPoolPermissions(MigratePhysDirItem dirItem)
 	{
@@ -2226,7 +2221,7 @@ internal sealed class SiteMigrator
 	/// <summary>
 	/// The IIS-to-NTFS path table is built from the current site list before any directory is
 	/// processed. For each folder, FTP rights are applied when FTP is selected. Site rights apply
-	/// when `zi` is off and sites are selected. Pool rights apply when `zi` is on.
+	/// when `UsePoolIdentity` is off and sites are selected. Pool rights apply when `UsePoolIdentity` is on.
 	/// </summary>
 	private void ApplyPermissions()
 	{

@@ -4,7 +4,6 @@ using ZALib;
 
 internal static class StringTableReader
 {
-	// Fields
 	private static BinaryReader reader;
 	private static byte[] headerBytes;
 	private static short entryCount;
