@@ -417,12 +417,12 @@ namespace FixPwd
                 // accounts are found. If the user is absent, Find throws and the catch logs the
                 // message.
                 using DirectoryEntry localMachine = new DirectoryEntry("WinNT://" + Environment.MachineName + ",Computer");
-                using DirectoryEntry admin = localMachine.Children.Find(user, "User");
-                admin.Invoke("SetPassword", new object[] { pwd });
-                admin.Invoke("Put", new object[] { "UserFlags", (int)admin.Properties["UserFlags"].Value | 0x10000 });//PwdNeverExpires
+                using DirectoryEntry userEntry = localMachine.Children.Find(user, "User");
+                userEntry.Invoke("SetPassword", new object[] { pwd });
+                userEntry.Invoke("Put", new object[] { "UserFlags", (int)userEntry.Properties["UserFlags"].Value | 0x10000 });//PwdNeverExpires
                 // SetPassword takes effect immediately, and CommitChanges persists the UserFlags
                 // value set by Put: the account's flags plus PwdNeverExpires.
-                admin.CommitChanges();
+                userEntry.CommitChanges();
                 log_write("Update password for [" + user + "]. Mode: " + mode + ". Msg: OK");
             }
             catch (Exception exx)
