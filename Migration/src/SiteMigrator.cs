@@ -549,7 +549,7 @@ internal sealed class SiteMigrator
 		// from them.
 		ApplyAdministratorPolicy();
 		// Site users are created only when sites are migrated (`MigrateWebSites`) and `UsePoolIdentity` is off. With `UsePoolIdentity`
-		// set, the UsePoolIdentity block below marks anonymous access without a named user instead.
+		// set, the block below marks anonymous access without a named user instead.
 		if (!options.UsePoolIdentity && options.MigrateWebSites)
 		{
 			List<MigrateUserItem> siteUsers = MainLib.GetUsersFromSites(options.WebSites);
